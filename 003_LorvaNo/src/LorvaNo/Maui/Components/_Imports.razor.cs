@@ -1,0 +1,5 @@
+namespace LorvaNo.Maui.Components;
+
+public partial class _Imports
+{
+}
