@@ -63,6 +63,7 @@ namespace LorvaNo.Infrastructure.Repositories
                         // header Id, so update and delete can find and release it later. The Id is
                         // only known after the first SaveChangesAsync has run.
                         entry.Narration = $"Settled_{receiptDTO.voucherhdr.Id}";
+                        entry.IsSettiled = true;
                     }
                     _db.LedgerLogs.UpdateRange(existingLogs);
                 }    
@@ -153,6 +154,7 @@ namespace LorvaNo.Infrastructure.Repositories
                     foreach (var entry in existingLogs)
                     {
                         entry.Narration = $"Settled_{receiptDTO.voucherhdr.Id}";
+                        entry.IsSettiled = true;
                     }
                     _db.LedgerLogs.UpdateRange(existingLogs);
                 }

@@ -56,7 +56,7 @@ public class RazorpayPaymentService : IPaymentService
             };
 
             // Execute on background thread because the Razorpay SDK is synchronous
-            Order order = await Task.Run(() => _client.Order.Create(options));
+            Razorpay.Api.Order order = await Task.Run(() => _client.Order.Create(options));
             return order["id"].ToString()!;
         }
         catch (Exception ex)

@@ -1,4 +1,3 @@
-using LorvaNo.Application.TeamLeadPortal;
 using LorvaNo.Domain;
 using LorvaNo.Domain.Entities;
 

@@ -10,8 +10,6 @@ using LorvaNo.Application.Interfaces;
 using LorvaNo.Domain;
 using LorvaNo.Domain.Entities;
 using LorvaNo.Infrastructure.Services;
-using LorvaNo.Infrastructure.Services.Admin;
-using LorvaNo.SharedUI.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

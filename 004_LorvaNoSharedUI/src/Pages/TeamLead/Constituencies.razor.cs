@@ -18,7 +18,6 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
     using System.ComponentModel.DataAnnotations;
     using LorvaNo.Domain.Entities;
     using LorvaNo.Domain;
-    using LorvaNo.Application.Common.Interfaces;
     using LorvaNo.SharedUI.Services;
     using LorvaNo.SharedUI.Layout;
 

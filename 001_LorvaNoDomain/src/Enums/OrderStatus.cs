@@ -1,0 +1,9 @@
+namespace LorvaNo.Domain.Enums;
+
+public enum OrderStatus
+{
+    Pending,
+    Paid,
+    Completed,
+    Failed
+}
