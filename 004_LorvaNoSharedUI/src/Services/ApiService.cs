@@ -77,7 +77,7 @@ public class ApiService
         }
     }
 
-    private static string Query(params (string Name, object? Value)[] parameters)
+    public static string Query(params (string Name, object? Value)[] parameters)
     {
         var parts = parameters.Where(p => p.Value != null && p.Value.ToString() != "")
             .Select(p => p.Name + "=" + Uri.EscapeDataString(p.Value is DateTime d ? d.ToString("yyyy-MM-dd") : p.Value!.ToString()!));
