@@ -1,3 +1,4 @@
+using System.Net.Http.Json;
 using LorvaNo.Infrastructure.Data;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -34,5 +35,39 @@ public class WebFactory : WebApplicationFactory<Program>
         base.Dispose(disposing);
         Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
         File.Delete(DatabasePath);
+    }
+}
+
+public static class WebFactoryExtensions
+{
+    public const string AdminEmail = "admin@lorvano.example", AdminPassword = "<ADMIN_PASSWORD>";
+    public const string EmployeeEmail = "employee@lorvano.example", EmployeePassword = "<EMPLOYEE_PASSWORD>";
+    public const string TeamLeadEmail = "teamlead@lorvano.example", TeamLeadPassword = "<TEAMLEAD_PASSWORD>";
+
+    /// <summary>
+    /// A browser-like client (cookies, no automatic redirects) signed in through the login form.
+    /// </summary>
+    public static async Task<HttpClient> SignedInClientAsync(this WebFactory factory, string email, string password)
+    {
+        var client = factory.CreateClient(new Microsoft.AspNetCore.Mvc.Testing.WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+        var response = await client.PostAsync("/api/account/login", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["email"] = email, ["password"] = password, ["returnUrl"] = "/"
+        }));
+        Assert.DoesNotContain("error=true", response.Headers.Location?.ToString() ?? "");
+        return client;
+    }
+
+    /// <summary>
+    /// A client that sends the JWT the app's login API returns.
+    /// </summary>
+    public static async Task<HttpClient> BearerClientAsync(this WebFactory factory, string email, string password)
+    {
+        var client = factory.CreateClient();
+        var response = await client.PostAsJsonAsync("/api/auth/login", new LorvaNo.Domain.LoginModel { Email = email, Password = password });
+        var auth = await response.Content.ReadFromJsonAsync<LorvaNo.Domain.AuthResponse>();
+        Assert.True(auth!.Succeeded, auth.Message);
+        client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", auth.Token);
+        return client;
     }
 }
