@@ -176,7 +176,7 @@ namespace LorvaNo.SharedUI.Pages
             builder.AddAttribute(60, "class", "p-3 rounded-3 mb-4 d-flex align-items-center gap-3 border");
             builder.AddAttribute(61, "style", PanelStyle);
             builder.OpenElement(62, "img");
-            builder.AddAttribute(63, "src", string.IsNullOrWhiteSpace(product.ImageUrl) ? "https://picsum.photos/400/300" : product.ImageUrl);
+            builder.AddAttribute(63, "src", string.IsNullOrWhiteSpace(product.ImageUrl) ? "https://picsum.photos/400/300" : ApiService.FormatImageUrl(product.ImageUrl));
             builder.AddAttribute(64, "class", "rounded-3");
             builder.AddAttribute(65, "width", "80");
             builder.AddAttribute(66, "height", "80");
@@ -1477,10 +1477,12 @@ namespace LorvaNo.SharedUI.Pages
                 {
                     var dbContext = ServiceProvider.GetService(typeof(LorvaNo.Infrastructure.Data.ApplicationDbContext)) as LorvaNo.Infrastructure.Data.ApplicationDbContext;
                     var userManager = ServiceProvider.GetService(typeof(Microsoft.AspNetCore.Identity.UserManager<LorvaNo.Infrastructure.Data.ApplicationUser>)) as Microsoft.AspNetCore.Identity.UserManager<LorvaNo.Infrastructure.Data.ApplicationUser>;
+                    var paymentService = ServiceProvider.GetService(typeof(LorvaNo.Application.Interfaces.IPaymentService)) as LorvaNo.Application.Interfaces.IPaymentService;
                     var authState = await AuthStateProvider.GetAuthenticationStateAsync();
                     var authUser = authState.User;
 
-                    if (dbContext != null && userManager != null && (authUser.Identity?.IsAuthenticated ?? false) && !string.IsNullOrEmpty(authUser.Identity.Name))
+                    // The order is written only for a payment whose Razorpay signature checks out.
+                    if (dbContext != null && userManager != null && paymentService != null && paymentService.VerifyPaymentSignature(orderId, paymentId, signature) && (authUser.Identity?.IsAuthenticated ?? false) && !string.IsNullOrEmpty(authUser.Identity.Name))
                     {
                         var appUser = await userManager.FindByEmailAsync(authUser.Identity.Name);
                         if (appUser == null)

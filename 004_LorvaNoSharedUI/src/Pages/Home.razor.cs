@@ -98,7 +98,7 @@ namespace LorvaNo.SharedUI.Pages
                     builder.OpenElement(19, "img");
                     // A missing image URL falls back to a placeholder at render time. The onerror
                     // handler below covers a URL that is present but fails to load.
-                    builder.AddAttribute(20, "src", string.IsNullOrWhiteSpace(product.ImageUrl) ? "https://picsum.photos/400/300" : product.ImageUrl);
+                    builder.AddAttribute(20, "src", string.IsNullOrWhiteSpace(product.ImageUrl) ? "https://picsum.photos/400/300" : ApiService.FormatImageUrl(product.ImageUrl));
                     builder.AddAttribute(21, "class", "card-img-top");
                     builder.AddAttribute(22, "alt", product.Name);
                     builder.AddAttribute(23, "style", "height: 200px; object-fit: cover;");

@@ -110,7 +110,7 @@ namespace LorvaNo.SharedUI.Pages
             builder.OpenElement(20, "div");
             builder.AddAttribute(21, "class", "d-flex align-items-center gap-3");
             builder.OpenElement(22, "img");
-            builder.AddAttribute(23, "src", string.IsNullOrWhiteSpace(appItem.ImageUrl) ? PlaceholderImageUrl : appItem.ImageUrl);
+            builder.AddAttribute(23, "src", string.IsNullOrWhiteSpace(appItem.ImageUrl) ? PlaceholderImageUrl : ApiService.FormatImageUrl(appItem.ImageUrl));
             builder.AddAttribute(24, "class", "rounded-3 shadow-sm");
             builder.AddAttribute(25, "width", "70");
             builder.AddAttribute(26, "height", "70");
