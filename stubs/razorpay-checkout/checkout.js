@@ -1,6 +1,7 @@
 // Stand-in for Razorpay's browser checkout (checkout.razorpay.com/v1/checkout.js), which cannot be
 // reached from this machine. It takes no payment: open() reports the payment as failed, so an order
-// stays unpaid. The web server serves it when the setting Razorpay:CheckoutScriptUrl points here.
+// stays unpaid. The web server serves this folder at /razorpay-stub/, and the setting
+// Razorpay:CheckoutScriptUrl points the pages at it.
 window.Razorpay = function (options) {
     const handlers = {};
     this.on = function (event, callback) { handlers[event] = callback; };
