@@ -85,10 +85,13 @@ public class EmployeePortalService(ApplicationDbContext db, UserManager<Applicat
             Math.Max(l.Amount, 0), Math.Max(-l.Amount, 0), l.Amount, l.IsSettiled)).ToList();
     }
 
-    private async Task<(string State, string District, string Constituency)> PlaceAsync(Career career) => (
-        await db.States.Where(s => s.Id == career.StateId).Select(s => s.Name).FirstOrDefaultAsync() ?? "",
-        await db.Districts.Where(d => d.Id == career.DistrictId).Select(d => d.Name).FirstOrDefaultAsync() ?? "",
-        await db.AssemblyConstituencies.Where(a => a.Id == career.AssemblyConstituencyId).Select(a => a.Name).FirstOrDefaultAsync() ?? "");
+    /// <summary>
+    /// A career's own place, else the one selected for it, as the admin reports take it.
+    /// </summary>
+    private async Task<(string State, string District, string Constituency)> PlaceAsync(Career c) => (
+        await db.States.Where(s => s.Id == (c.StateId ?? c.SelectedStateId)).Select(s => s.Name).FirstOrDefaultAsync() ?? "",
+        await db.Districts.Where(d => d.Id == (c.DistrictId ?? c.SelectedDistrictId)).Select(d => d.Name).FirstOrDefaultAsync() ?? "",
+        await db.AssemblyConstituencies.Where(a => a.Id == (c.AssemblyConstituencyId ?? c.SelectedAssemblyConstituencyId)).Select(a => a.Name).FirstOrDefaultAsync() ?? "");
 
     private static DateTime? Known(DateTime date) => date == default ? null : date;
 

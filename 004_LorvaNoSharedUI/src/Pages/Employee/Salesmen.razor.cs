@@ -75,6 +75,14 @@ public class Salesmen : ComponentBase
             builder.CloseElement();
         }
 
+        if (_alertMessage != null)
+        {
+            builder.OpenElement(151, "div");
+            builder.AddAttribute(152, "class", "alert alert-info");
+            builder.AddContent(153, _alertMessage);
+            builder.CloseElement();
+        }
+
         if (_showEditForm)
         {
             builder.OpenElement(21, "div");
