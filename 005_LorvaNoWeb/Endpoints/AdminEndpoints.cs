@@ -93,18 +93,19 @@ public static class AdminEndpoints
         // user. Its payout member has no caller and RazorpayPaymentService's payout opens its own
         // client to api.razorpay.com, so it is not mapped; payouts go through api/payouts.
         var payments = app.MapGroup("/api/payments").RequireAuthorization();
-        payments.MapPost("/order", (PaymentOrderRequest request, IPaymentService service) =>
-            service.CreateOrderAsync(request.Amount, request.Receipt));
+        payments.MapPost("/order", async (PaymentOrderRequest request, IPaymentService service) =>
+            Results.Json(await service.CreateOrderAsync(request.Amount, request.Receipt)));
         payments.MapPost("/verify-signature", (SignatureRequest request, IPaymentService service) =>
             service.VerifyPaymentSignature(request.OrderId, request.PaymentId, request.Signature));
 
-        // ApiRazorpayPayoutService (EmployeeCommission's payouts)
+        // ApiRazorpayPayoutService (EmployeeCommission's payouts); the ids go back as JSON strings.
         var payouts = app.MapGroup("/api/payouts").RequireRoles(Admin);
-        payouts.MapPost("/contact", (Career employee, IRazorpayPayoutService service) => service.CreateContactAsync(employee));
-        payouts.MapPost("/fund-account/{contactId}", (string contactId, Career employee, IRazorpayPayoutService service) =>
-            service.EnsureFundAccountAsync(employee, contactId));
-        payouts.MapPost("/payout/{referenceId}", (string referenceId, decimal amount, Career employee, IRazorpayPayoutService service) =>
-            service.ProcessPayoutAsync(employee, amount, referenceId));
+        payouts.MapPost("/contact", async (Career employee, IRazorpayPayoutService service) =>
+            Results.Json(await service.CreateContactAsync(employee)));
+        payouts.MapPost("/fund-account/{contactId}", async (string contactId, Career employee, IRazorpayPayoutService service) =>
+            Results.Json(await service.EnsureFundAccountAsync(employee, contactId)));
+        payouts.MapPost("/payout/{referenceId}", async (string referenceId, decimal amount, Career employee, IRazorpayPayoutService service) =>
+            Results.Json(await service.ProcessPayoutAsync(employee, amount, referenceId)));
 
         // ApiService.UploadProductFileAsync (AddProduct / EditProduct in the app); the pages' own
         // limit is 500 MB for an installer.

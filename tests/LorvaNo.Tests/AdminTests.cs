@@ -199,6 +199,12 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
         Assert.Equal(80m, careers[refused.Id].CoinBalance);
         Assert.False(careers[refused.Id].IsPayoutProcessing);
         Assert.DoesNotContain(ledger, l => l.Amount == -80m);
+
+        // The app's payout client reads the ids back as JSON strings.
+        var admin = app.CreateClient();
+        admin.DefaultRequestHeaders.Authorization = (await factory.BearerClientAsync(AdminEmail, AdminPassword)).DefaultRequestHeaders.Authorization;
+        var contact = await (await admin.PostAsJsonAsync("/api/payouts/contact", careers[paid[0].Id])).Content.ReadFromJsonAsync<string>();
+        Assert.StartsWith("cont_", contact);
     }
 
     [Fact]
