@@ -24,19 +24,18 @@ namespace Microsoft.Extensions.DependencyInjection
     public static class BlazorWebViewServiceCollectionExtensions
     {
         /// <summary>
-        /// The registrations made from AddMauiBlazorWebView on: the web view's renderer and the app's own services.
+        /// The registrations made from AddMauiBlazorWebView on: the app's own services.
         /// </summary>
         public static IEnumerable<ServiceDescriptor> AppRegistrations { get; private set; } = [];
 
         /// <summary>
-        /// The real call registers the web view's Blazor renderer; here it is Blazor Server's, which renders
-        /// the components into the host's browser page.
+        /// The real call registers the web view's Blazor renderer (NavigationManager, IJSRuntime...); here the
+        /// host registers Blazor Server's, which renders into its browser page, and this call marks where the
+        /// app's own registrations begin.
         /// </summary>
         public static IServiceCollection AddMauiBlazorWebView(this IServiceCollection services)
         {
-            var first = services.Count;
-            AppRegistrations = services.Skip(first);
-            services.AddServerSideBlazor();
+            AppRegistrations = services.Skip(services.Count);
             return services;
         }
     }

@@ -19,23 +19,7 @@ public static class MauiHost
         var deviceFolder = Path.GetFullPath(Path.Combine(builder.Environment.ContentRootPath, config["Device:Folder"]!));
         DeviceStandIns.Install(deviceFolder, appFolder);
 
-        var mauiApp = MauiProgram.CreateMauiApp();
-        var page = (ContentPage)((IApplication)mauiApp.Services.GetRequiredService<IApplication>()).CreateWindow(null!).Content!;
-        var webView = (BlazorWebView)page.Content;
-
-        foreach (var registration in BlazorWebViewServiceCollectionExtensions.AppRegistrations)
-            builder.Services.Add(registration);
-        builder.Services.Configure<CircuitOptions>(options =>
-        {
-            foreach (var root in webView.RootComponents)
-                options.RootComponents.RegisterForJavaScript(root.ComponentType!, root.Selector!);
-        });
-        // As in MauiAppBuilder's container, singletons may take scoped services (MauiDownloadService takes IJSRuntime).
-        builder.Host.UseDefaultServiceProvider(options => options.ValidateScopes = false);
-
-        var app = builder.Build();
-        // The app's HttpClient calls the web server named by the setting, not the maker's address.
-        app.Services.GetRequiredService<HttpClient>().BaseAddress = new Uri(config["App:ApiBaseAddress"]!);
+        var (app, webView) = Compose(builder);
 
         var hostPage = Path.Combine(appFolder, webView.HostPage!);
         var webRoot = new PhysicalFileProvider(Path.GetDirectoryName(hostPage)!);
@@ -50,5 +34,32 @@ public static class MauiHost
         app.MapBlazorHub();
         app.MapFallbackToFile(Path.GetFileName(hostPage), new StaticFileOptions { FileProvider = webRoot });
         app.Run();
+    }
+
+    /// <summary>
+    /// The app's registrations (MauiProgram.CreateMauiApp) with Blazor Server as the web view's renderer, and
+    /// the main page's BlazorWebView from the App's window.
+    /// </summary>
+    public static (WebApplication App, BlazorWebView WebView) Compose(WebApplicationBuilder builder)
+    {
+        var mauiApp = MauiProgram.CreateMauiApp();
+        var page = (ContentPage)((IApplication)mauiApp.Services.GetRequiredService<IApplication>()).CreateWindow(null!).Content!;
+        var webView = (BlazorWebView)page.Content;
+
+        builder.Services.AddServerSideBlazor();
+        foreach (var registration in BlazorWebViewServiceCollectionExtensions.AppRegistrations)
+            builder.Services.Add(registration);
+        builder.Services.Configure<CircuitOptions>(options =>
+        {
+            foreach (var root in webView.RootComponents)
+                options.RootComponents.RegisterForJavaScript(root.ComponentType!, root.Selector!);
+        });
+        // As in MauiAppBuilder's container, singletons may take scoped services (MauiDownloadService takes IJSRuntime).
+        builder.Host.UseDefaultServiceProvider(options => options.ValidateScopes = false);
+
+        var app = builder.Build();
+        // The app's HttpClient calls the web server named by the setting, not the maker's address.
+        app.Services.GetRequiredService<HttpClient>().BaseAddress = new Uri(builder.Configuration["App:ApiBaseAddress"]!);
+        return (app, webView);
     }
 }
