@@ -5,6 +5,7 @@ using LorvaNo.Maui;
 using Microsoft.AspNetCore.Components.Server;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebView.Maui;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.FileProviders;
 
 namespace LorvaNo.MauiHost;
@@ -46,9 +47,10 @@ public static class MauiHost
         var page = (ContentPage)((IApplication)mauiApp.Services.GetRequiredService<IApplication>()).CreateWindow(null!).Content!;
         var webView = (BlazorWebView)page.Content;
 
-        builder.Services.AddServerSideBlazor();
+        // The host keeps its own logging and options; Blazor Server, added after, keeps the app's AuthenticationStateProvider.
         foreach (var registration in BlazorWebViewServiceCollectionExtensions.AppRegistrations)
-            builder.Services.Add(registration);
+            builder.Services.TryAdd(registration);
+        builder.Services.AddServerSideBlazor();
         builder.Services.Configure<CircuitOptions>(options =>
         {
             foreach (var root in webView.RootComponents)

@@ -41,6 +41,7 @@ public class AppTests(WebFactory factory) : IClassFixture<WebFactory>
         Assert.All(missing, m => Assert.Equal(typeof(UserManager<ApplicationUser>), m.Service));
         Assert.Equal(new[] { "EditCareer", "TeamLeaderConstituencies", "TeamLeaders" }, missing.Select(m => m.Component).Order());
         Assert.True(scope.ServiceProvider.GetRequiredService<IAppEnvironment>().IsMaui);
+        Assert.IsType<ApiAuthenticationStateProvider>(scope.ServiceProvider.GetRequiredService<AuthenticationStateProvider>());
     }
 
     [Fact]
