@@ -1,5 +1,4 @@
 using System.Reflection;
-using LorvaNo.Domain;
 using LorvaNo.Infrastructure.Data;
 using LorvaNo.SharedUI.Services;
 using Microsoft.AspNetCore.Components;
@@ -13,7 +12,7 @@ namespace LorvaNo.Tests;
 
 /// <summary>
 /// ApiAuthenticationStateProvider keeps the app's token in a static field, which the in-process web server
-/// would also read for anonymous requests; this collection runs alone and each test signs out at its end.
+/// would also read for anonymous requests; this collection runs alone, and a test that signs in signs out at its end.
 /// </summary>
 [CollectionDefinition(nameof(AppTests), DisableParallelization = true)]
 public class AppTestsCollection;
