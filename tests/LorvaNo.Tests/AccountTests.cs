@@ -15,18 +15,20 @@ public class AccountTests(WebFactory factory) : IClassFixture<WebFactory>
         new(fields.ToDictionary(f => f.Key, f => f.Value));
 
     [Theory]
-    [InlineData(AdminEmail, AdminPassword, "/admin")]
-    [InlineData(EmployeeEmail, EmployeePassword, "/employee/dashboard")]
-    [InlineData(TeamLeadEmail, TeamLeadPassword, "/teamlead/dashboard")]
-    public async Task Seeded_users_sign_in_and_land_on_their_portal(string email, string password, string landing)
+    [InlineData(AdminEmail, AdminPassword, "/admin", "Total Products")]
+    [InlineData(EmployeeEmail, EmployeePassword, "/employee/dashboard", "Employee Dashboard")]
+    [InlineData(TeamLeadEmail, TeamLeadPassword, "/teamlead/dashboard", "Team Leader Dashboard")]
+    public async Task Seeded_users_sign_in_and_land_on_their_portal(string email, string password, string landing, string pageText)
     {
         var client = Browser();
         var response = await client.PostAsync("/api/account/login", Form(("email", email), ("password", password), ("returnUrl", "/")));
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
         Assert.Equal(landing, response.Headers.Location!.OriginalString);
 
+        // The portal page renders through the web server's own registrations for that user.
         var page = await client.GetAsync(landing);
         Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        Assert.Contains(pageText, await page.Content.ReadAsStringAsync());
 
         var signOut = await client.PostAsync("/api/account/logout", Form());
         Assert.Equal("/", signOut.Headers.Location!.OriginalString);
