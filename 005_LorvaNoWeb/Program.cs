@@ -76,7 +76,6 @@ builder.Services.AddScoped<IPricingRepository, PricingRepository>();
 builder.Services.AddScoped<ICoreCountRepository, CoreCountRepository>();
 builder.Services.AddScoped<IVoucherRepo, VoucherRepo>();
 builder.Services.AddScoped<IPaymentService, RazorpayPaymentService>();
-builder.Services.AddHttpClient<IRazorpayPayoutService, RazorpayPayoutService>();
 builder.Services.AddScoped<LicenseService>();
 
 builder.Services.AddScoped<ApiAuthenticationStateProvider>();

@@ -44,7 +44,7 @@ public static class AdminEndpoints
         var data = app.MapGroup("/api/data");
         MapData<Product>(data, read: Anyone, write: Admin);
         MapData<Order>(data, read: Admin, write: Admin);
-        MapData<Career>(data, read: Admin, write: Admin, add: Anyone);
+        MapData<Career>(data, read: Admin, write: Admin, add: Anyone, accept: ApplicationOnly);
         MapData<State>(data, read: Anyone, write: Admin);
         MapData<District>(data, read: Anyone, write: Admin);
         MapData<AssemblyConstituency>(data, read: Anyone, write: Admin, update: TeamLeadOrAdmin);
@@ -123,13 +123,14 @@ public static class AdminEndpoints
             .WithFormOptions(multipartBodyLengthLimit: 500L * 1024 * 1024);
     }
 
-    private static void MapData<T>(RouteGroupBuilder data, string read, string write, string? add = null, string? update = null) where T : class
+    private static void MapData<T>(RouteGroupBuilder data, string read, string write, string? add = null, string? update = null,
+        Func<T, T>? accept = null) where T : class
     {
         var path = "/" + typeof(T).Name;
         data.MapGet(path, (IRepository<T> repo) => repo.GetAllAsync()).RequireRoles(read);
         data.MapGet(path + "/{id:int}", async (int id, IRepository<T> repo) =>
             await repo.GetByIdAsync(id) is { } entity ? Results.Ok(entity) : Results.NotFound()).RequireRoles(read);
-        data.MapPost(path, (T entity, IRepository<T> repo) => repo.AddAsync(entity)).RequireRoles(add ?? write);
+        data.MapPost(path, (T entity, IRepository<T> repo) => repo.AddAsync(accept == null ? entity : accept(entity))).RequireRoles(add ?? write);
         data.MapPut(path, (T entity, IRepository<T> repo) => repo.UpdateAsync(entity)).RequireRoles(update ?? write);
         data.MapDelete(path + "/{id:int}", async (int id, IRepository<T> repo) =>
         {
@@ -141,6 +142,18 @@ public static class AdminEndpoints
 
     private static TBuilder RequireRoles<TBuilder>(this TBuilder builder, string roles) where TBuilder : IEndpointConventionBuilder =>
         roles == Anyone ? builder : builder.RequireAuthorization(new AuthorizeAttribute { Roles = roles });
+
+    /// <summary>
+    /// The public careers form adds an application: only what that form fills is taken, so no one
+    /// adds an active career, a discount code or coins this way.
+    /// </summary>
+    private static Career ApplicationOnly(Career form) => new()
+    {
+        Name = form.Name, Email = form.Email, PhoneNo = form.PhoneNo, DateOfBirth = form.DateOfBirth, Gender = form.Gender,
+        AppliedFor = form.AppliedFor, EducationalQualification = form.EducationalQualification,
+        ProfossionalQualification = form.ProfossionalQualification, Experience = form.Experience, Address = form.Address,
+        Message = form.Message, StateId = form.StateId, DistrictId = form.DistrictId, AssemblyConstituencyId = form.AssemblyConstituencyId
+    };
 
     private static JsonObject WithoutSecrets(ApplicationUser user)
     {

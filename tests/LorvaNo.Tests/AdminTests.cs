@@ -269,8 +269,11 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
         Assert.Equal(HttpStatusCode.OK, (await anonymous.GetAsync("/api/data/State")).StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.GetAsync("/api/data/Order")).StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostAsJsonAsync("/api/data/Product", new Product { Name = "x" })).StatusCode);
-        var applied = await anonymous.PostAsJsonAsync("/api/data/Career", new Career { Name = "Web Applicant", Email = "w@jobs.example", StateId = 32, DistrictId = 1, AssemblyConstituencyId = 3 });
-        Assert.True((await applied.Content.ReadFromJsonAsync<Career>())!.Id > 0);
+        var applied = await anonymous.PostAsJsonAsync("/api/data/Career", new Career { Name = "Web Applicant", Email = "w@jobs.example", StateId = 32, DistrictId = 1,
+            AssemblyConstituencyId = 3, IsActive = true, DiscountCode = "FREE", CoinBalance = 99999 });
+        var application = (await applied.Content.ReadFromJsonAsync<Career>())!;
+        Assert.True(application.Id > 0);
+        Assert.Equal((3, false, null, 0m), (application.AssemblyConstituencyId, application.IsActive, application.DiscountCode, application.CoinBalance));
 
         var teamLead = await factory.BearerClientAsync(TeamLeadEmail, TeamLeadPassword);
         Assert.Equal(HttpStatusCode.Forbidden, (await teamLead.GetAsync("/api/data/Career")).StatusCode);
