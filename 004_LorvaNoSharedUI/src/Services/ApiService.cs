@@ -23,8 +23,6 @@ public class ApiService
         SetBearer(_authStateProvider.GetToken());
     }
 
-    public HttpClient HttpClient => _httpClient;
-
     private void SetBearer(string? token)
     {
         _httpClient.DefaultRequestHeaders.Authorization =
