@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using LorvaNo.Application.Interfaces;
 using LorvaNo.Domain;
 using LorvaNo.Domain.Entities;
@@ -58,6 +59,12 @@ public class StoreTests(WebFactory factory) : IClassFixture<WebFactory>
 
     private static async Task<T> PostAsync<T>(HttpClient client, string url, object body) =>
         (await (await client.PostAsJsonAsync(url, body)).Content.ReadFromJsonAsync<T>())!;
+
+    private async Task<decimal> AdminRevenueAsync()
+    {
+        var page = await (await factory.SignedInClientAsync(AdminEmail, AdminPassword)).GetStringAsync("/admin");
+        return decimal.Parse(Regex.Match(page, "Total Revenue.*?₹([0-9,.]+)", RegexOptions.Singleline).Groups[1].Value, System.Globalization.NumberStyles.Number);
+    }
 
     [Fact]
     public async Task A_discount_code_is_an_active_careers_code_and_an_inactive_one_is_refused()
@@ -121,6 +128,7 @@ public class StoreTests(WebFactory factory) : IClassFixture<WebFactory>
     public async Task Verification_refuses_a_wrong_signature_and_the_right_one_gives_a_licence_listed_in_my_apps()
     {
         var client = await CustomerAsync("verify@shop.example");
+        var revenue = await AdminRevenueAsync();
         var created = await PostAsync<CreateOrderResponse>(client, "/api/checkout/razorpay-order", new { productId = 1, amount = 499m, planType = "Lifetime" });
         Assert.True(created.Succeeded, created.ErrorMessage);
         VerifyPaymentRequest Verify(string signature) =>
@@ -131,6 +139,7 @@ public class StoreTests(WebFactory factory) : IClassFixture<WebFactory>
         var right = await PostAsync<VerifyPaymentResponse>(client, "/api/checkout/verify", Verify(Sign(created.RazorpayOrderId, "pay_v1")));
         Assert.True(right.Succeeded, right.Message);
         Assert.False((await PostAsync<VerifyPaymentResponse>(client, "/api/checkout/verify", Verify(Sign(created.RazorpayOrderId, "pay_v1")))).Succeeded);
+        Assert.Equal(revenue + 499m, await AdminRevenueAsync());
 
         await factory.InScopeAsync(async sp =>
         {

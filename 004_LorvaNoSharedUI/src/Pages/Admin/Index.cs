@@ -39,10 +39,10 @@ public class Index : ComponentBase
 
             var allOrders = (await OrderRepo.GetAllAsync()).Where(o => o.LicenseType != "Demo").ToList();
             _totalOrders = allOrders.Count;
-            // Revenue sums only Completed orders out of the non-demo set. For example, three
-            // non-demo orders of 100, 200 and 50, where only the first two are Completed, give an
-            // order count of 3 and revenue of 300.
-            _totalRevenue = allOrders.Where(o => o.Status == Domain.Enums.OrderStatus.Completed).Sum(o => o.TotalAmount);
+            // Revenue sums Paid and Completed orders out of the non-demo set. For example, three
+            // non-demo orders of 100, 200 and 50, where only the first two are Paid or Completed,
+            // give an order count of 3 and revenue of 300.
+            _totalRevenue = allOrders.Where(o => o.Status == Domain.Enums.OrderStatus.Paid || o.Status == Domain.Enums.OrderStatus.Completed).Sum(o => o.TotalAmount);
         }
         catch { 
             _totalProducts = 4; 
