@@ -257,8 +257,9 @@ public class CheckoutService(ApplicationDbContext db, UserManager<ApplicationUse
 
     /// <summary>
     /// Makes the order a Paid licence for the end user (their account when the email has one,
-    /// else the buyer) and writes its device details, the coin debit with its ledger line, and
-    /// the commission-discount line for customers with employee benefits.
+    /// else the buyer) and writes its device details, the coin debit with its ledger line, the
+    /// commission-discount line for customers with employee benefits, and the commission the
+    /// order earns credited to the coins of the career whose code it carries.
     /// </summary>
     private async Task FinishAsync(Order order, Buyer buyer, Product product, string coinNarration, string? deviceId = null, string? deviceName = null)
     {
@@ -296,6 +297,16 @@ public class CheckoutService(ApplicationDbContext db, UserManager<ApplicationUse
                 TranCode = order.OrderNumber!, TranType = "CommissionDiscount", TranDate = DateTime.UtcNow, Amount = -commissionPortion,
                 Narration = $"Individual commission discount applied for order {order.OrderNumber}",
                 ApplicationUserId = buyer.User.Id, DiscCode = order.DiscountCode ?? buyer.User.ReferralCode
+            });
+        }
+
+        if (order.CommissionAmount > 0 && await FindCodeAsync(order.DiscountCode) is { } referrer)
+        {
+            referrer.CoinBalance += order.CommissionAmount;
+            db.LedgerLogs.Add(new LedgerLog
+            {
+                TranCode = order.OrderNumber!, TranType = "Coin Credit", TranDate = DateTime.UtcNow, Amount = order.CommissionAmount,
+                Narration = $"Commission earned on order {order.OrderNumber}", ApplicationUserId = referrer.ApplicationUserId, DiscCode = referrer.DiscountCode
             });
         }
 

@@ -16,8 +16,9 @@ namespace LorvaNo.Web.Services;
 /// directly; the app reaches it through the api/employee endpoints.
 /// The employee's career is found as Checkout finds it (by user id, else by email); their
 /// customers are the users whose ReferralCode is the career's DiscountCode, and their sales the
-/// paid or completed orders made with that code. Ledger amounts above zero are credits, below
-/// zero debits.
+/// paid or completed orders made with that code. Receipts, receipt discounts and coin credits
+/// are credits (VoucherRepo writes receipts as negative amounts), as is any amount above zero;
+/// the other entries are debits.
 /// </summary>
 public class EmployeePortalService(ApplicationDbContext db, UserManager<ApplicationUser> userManager,
     AuthenticationStateProvider authState, AccountService accounts, IVoucherRepo vouchers) : IEmployeePortalService
@@ -26,6 +27,8 @@ public class EmployeePortalService(ApplicationDbContext db, UserManager<Applicat
     /// The lines VoucherRepo writes for a receipt; they are never open entries themselves.
     /// </summary>
     private static readonly string[] ReceiptTypes = { "Customer Receipt", "Customer Discount" };
+
+    private static bool IsCredit(LedgerLog l) => ReceiptTypes.Contains(l.TranType) || l.TranType == "Coin Credit" || l.Amount > 0;
 
     private static DateTime MonthStart => new(DateTime.UtcNow.Year, DateTime.UtcNow.Month, 1);
 
@@ -82,7 +85,7 @@ public class EmployeePortalService(ApplicationDbContext db, UserManager<Applicat
         var ids = logs.Select(l => l.ApplicationUserId).Distinct().ToList();
         var names = await db.Users.AsNoTracking().Where(u => ids.Contains(u.Id)).ToDictionaryAsync(u => u.Id, u => u.CustomerName ?? u.Email ?? "");
         return logs.Select(l => new LedgerLogDto(l.Id, l.TranDate, names.GetValueOrDefault(l.ApplicationUserId ?? "", ""), l.Narration, l.TranType,
-            Math.Max(l.Amount, 0), Math.Max(-l.Amount, 0), l.Amount, l.IsSettiled)).ToList();
+            IsCredit(l) ? Math.Abs(l.Amount) : 0, IsCredit(l) ? 0 : Math.Abs(l.Amount), l.Amount, l.IsSettiled)).ToList();
     }
 
     /// <summary>
@@ -271,7 +274,7 @@ public class EmployeePortalService(ApplicationDbContext db, UserManager<Applicat
         var (user, career, code) = await EmployeeAsync();
         if (user == null || career == null) return null;
         var logs = (await LedgerAsync(user.Id, code)).Where(l => InRange(l.TranDate, fromDate, toDate) &&
-            tranType switch { "credit" => l.Amount > 0, "debit" => l.Amount < 0, _ => true });
+            tranType switch { "credit" => IsCredit(l), "debit" => !IsCredit(l), _ => true });
         var rows = await ToDtosAsync(logs);
         return new LedgerReportDto(rows.Sum(r => r.CreditAmount), rows.Sum(r => r.DebitAmount), career.CoinBalance, rows);
     }

@@ -76,7 +76,7 @@ public class EmployeeTests(WebFactory factory) : IClassFixture<WebFactory>
             Entry("CoinDiscount", -100, salesman, "LEDG101"),
             Entry("CommissionDiscount", -50, salesman, "ledg101"),
             Entry("Payout", -200, userId, null, DateTime.UtcNow.AddDays(-40)),
-            Entry("Sale", 300, salesman, "LEDG101"),
+            Entry("Customer Receipt", -300, salesman, "LEDG101"),
             Entry("CoinDiscount", -999, salesman, "OTHER1"));
 
         var report = await api.GetFromJsonAsync<LedgerReportDto>("/api/employee/ledger/full");
@@ -107,6 +107,8 @@ public class EmployeeTests(WebFactory factory) : IClassFixture<WebFactory>
 
         Assert.True((await Save(0, salesman, 140, 10)).Succeeded);
         Assert.Equal(0m, await api.GetFromJsonAsync<decimal>($"/api/employee/customers/{salesman}/pending-balance"));
+        var ledger = await api.GetFromJsonAsync<SmLedgerReportDto>($"/api/employee/sm-ledger/report?salesmanId={salesman}");
+        Assert.Equal((150m, 150m), (ledger!.TotalCredit, ledger.TotalDebit));
         Assert.True((await Save(0, salesman, 20, 0)).Succeeded);
         Assert.Equal("Please select a customer.", (await Save(0, "", 5, 0)).Message);
         Assert.False((await Save(0, stranger, 5, 0)).Succeeded);

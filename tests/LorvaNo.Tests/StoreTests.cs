@@ -24,9 +24,9 @@ public class StoreTests(WebFactory factory) : IClassFixture<WebFactory>
     /// Registers a customer, gives them the coin right and (optionally) a career of their own,
     /// and returns a client carrying their JWT.
     /// </summary>
-    private async Task<HttpClient> CustomerAsync(string email, bool rightToApplyCoin = false, string? code = null, decimal coins = 0)
+    private async Task<HttpClient> CustomerAsync(string email, bool rightToApplyCoin = false, string? code = null, decimal coins = 0, string type = "Shop")
     {
-        await factory.CreateClient().PostAsJsonAsync("/api/auth/register", new RegisterModel("Buyer", email, "9000000010", "buyer-pass", null, "Shop"));
+        await factory.CreateClient().PostAsJsonAsync("/api/auth/register", new RegisterModel("Buyer", email, "9000000010", "buyer-pass", null, type));
         await factory.InScopeAsync(async sp =>
         {
             var users = sp.GetRequiredService<UserManager<ApplicationUser>>();
@@ -153,6 +153,32 @@ public class StoreTests(WebFactory factory) : IClassFixture<WebFactory>
 
         var page = await (await factory.SignedInClientAsync("verify@shop.example", "buyer-pass")).GetStringAsync("/orders");
         Assert.Contains(right.ActivationKey!, page);
+    }
+
+    [Fact]
+    public async Task A_paid_order_with_an_employees_code_credits_its_commission_to_that_careers_coins()
+    {
+        var employee = await CustomerAsync("earner@shop.example", code: "EARN1", type: "Employee");
+        var customer = await CustomerAsync("referred@shop.example");
+        var product = await ProductAsync(1000, 100, 60);
+        async Task PayAsync(HttpClient client, string code)
+        {
+            var created = await PostAsync<CreateOrderResponse>(client, "/api/checkout/razorpay-order", new { productId = product.Id, amount = 900m });
+            var paid = await PostAsync<VerifyPaymentResponse>(client, "/api/checkout/verify",
+                new VerifyPaymentRequest(product.Id, "pay_e", created.RazorpayOrderId, Sign(created.RazorpayOrderId, "pay_e"), 900m, code, 0m, null, "", null, null));
+            Assert.True(paid.Succeeded, paid.Message);
+        }
+        await PayAsync(customer, "earn1");
+        await PayAsync(customer, "");
+        await PayAsync(employee, "EARN1");
+
+        await factory.InScopeAsync(async sp =>
+        {
+            var career = await factory.Db(sp).Career.SingleAsync(c => c.DiscountCode == "EARN1");
+            Assert.Equal(60m, career.CoinBalance);
+            var credit = await factory.Db(sp).LedgerLogs.SingleAsync(l => l.TranType == "Coin Credit" && l.DiscCode == "EARN1");
+            Assert.Equal((60m, career.ApplicationUserId), (credit.Amount, credit.ApplicationUserId));
+        });
     }
 
     [Fact]
