@@ -30,6 +30,7 @@ public class DataLayerTests(WebFactory factory) : IClassFixture<WebFactory>
                 Assert.True(await users.IsInRoleAsync(user, role));
             }
             Assert.Equal(3, db.Users.Count());
+            Assert.All(db.Users, u => Assert.Null(u.PWord));
             var teamLead = await users.FindByEmailAsync("teamlead@lorvano.example");
             var ids = db.TeamLeaderConstituencies.Where(t => t.TeamLeadUserId == teamLead!.Id).Select(t => t.AssemblyConstituencyId).OrderBy(i => i).ToArray();
             Assert.Equal(new[] { 31, 32, 33, 34, 35, 36, 37, 38, 39, 62, 100 }, ids);
@@ -121,6 +122,21 @@ public class DataLayerTests(WebFactory factory) : IClassFixture<WebFactory>
 
             Assert.Equal(2, await repo.GetNextReceiptNoAsync("employee-a"));
             Assert.Equal(1, await repo.GetNextReceiptNoAsync("employee-b"));
+
+            // Employee b's receipt 1 shares the number; each receipt keeps its own lines.
+            var other = new VoucherHdr { VoucherNo = 1, VoucherDate = DateTime.UtcNow, EmployeeId = "employee-b", CustomerId = "customer-2", ReceivedAmount = 70, TotalAmount = 70 };
+            Assert.True((await repo.SaveReceiptAsync(new ReceiptDTO(other, Array.Empty<LedgerLog>(), "CODE2"))).IsSuccess);
+            Assert.Equal(new[] { -450m, -50m }, (await repo.GetAsync(header.Id)).ledgerLogs.Select(l => l.Amount).OrderBy(a => a).ToArray());
+
+            // An update that settles the same entry again, sent as a detached copy.
+            db.ChangeTracker.Clear();
+            header.ReceivedAmount = 500; header.DiscAmount = 0;
+            var resent = new LedgerLog { Id = owed.Id, TranCode = "ORD-1", TranType = "Sale", TranDate = owed.TranDate, Amount = 500, ApplicationUserId = "customer-1" };
+            var updated = await repo.UpdateReceiptAsync(new ReceiptDTO(header, new[] { resent }, "CODE1"));
+            Assert.True(updated.IsSuccess, updated.Message);
+            db.ChangeTracker.Clear();
+            Assert.Equal(new[] { -500m }, db.LedgerLogs.Where(l => l.Narration == $"Receipt_{header.Id}").Select(l => l.Amount).ToArray());
+            Assert.True((await db.LedgerLogs.FindAsync(owed.Id))!.IsSettiled);
         });
     }
 }

@@ -20,7 +20,7 @@ namespace LorvaNo.Infrastructure.Data
 
             // This connection string is fixed here, so migrations built through this factory
             // always target this server, whatever the running site is configured to use.
-            optionsBuilder.UseSqlServer("Data Source=sql.example;Initial Catalog=app_db;User Id=app_db_admin;Password=<DB_PASSWORD>; Connection Timeout=30;TrustServerCertificate=True");
+            optionsBuilder.UseSqlServer("Data Source=sql.example;Initial Catalog=app_db;User Id=app_db_admin;Password=<DB_PASSWORD>; Connection Timeout=30;TrustServerCertificate=False");
 
             return new ApplicationDbContext(optionsBuilder.Options);
         }

@@ -43,7 +43,6 @@ namespace LorvaNo.Infrastructure.Data
                     IsActive = true,
                     CustomerName = "Admin User",
                     PhoneNumber="5550100001",
-                     PWord = "<ADMIN_PASSWORD>"
                 };
 
                 var result = await userManager.CreateAsync(adminUser, "<ADMIN_PASSWORD>");
@@ -68,7 +67,6 @@ namespace LorvaNo.Infrastructure.Data
                     IsActive = true,
                     CustomerName = "Employee User",
                     PhoneNumber = "5550100002",
-                    PWord = "<EMPLOYEE_PASSWORD>"
                 };
 
                 var result = await userManager.CreateAsync(adminUser, "<EMPLOYEE_PASSWORD>");
@@ -91,12 +89,16 @@ namespace LorvaNo.Infrastructure.Data
                     IsActive = true,
                     CustomerName = "Team Leader User",
                     PhoneNumber = "9876543210",
-                    PWord = "<TEAMLEAD_PASSWORD>"
                 };
                 var result = await userManager.CreateAsync(teamLeadUser, "<TEAMLEAD_PASSWORD>");
                 if (result.Succeeded)
                 {
                     await userManager.AddToRoleAsync(teamLeadUser, "TeamLead");
+                }
+                else
+                {
+                    // Not created: no constituency row may point at its unsaved Id.
+                    teamLeadUser = null;
                 }
             }
 

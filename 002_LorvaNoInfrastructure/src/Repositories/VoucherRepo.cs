@@ -27,9 +27,9 @@ namespace LorvaNo.Infrastructure.Repositories
         public async Task<Domain.ReceiptDTO> GetAsync(int id)
         {
             var hdr = await _db.voucherHdrs.FindAsync(id) ?? throw new KeyNotFoundException($"Voucher with Id {id} not found.");
-            // Ledger entries are matched by voucher number as text, not by header Id, so entries
-            // from any voucher that shares this number are returned too.
-            var ledgerLogs = await _db.LedgerLogs.Where(l => l.TranCode == hdr.VoucherNo.ToString()).ToListAsync();
+            // Ledger entries are matched by voucher number as text and by this header's Receipt_
+            // tag, as numbers repeat between employees.
+            var ledgerLogs = await _db.LedgerLogs.Where(l => l.TranCode == hdr.VoucherNo.ToString() && l.Narration == $"Receipt_{hdr.Id}").ToListAsync();
             return new ReceiptDTO(hdr, ledgerLogs);
         }
 
@@ -146,9 +146,9 @@ namespace LorvaNo.Infrastructure.Repositories
                     _db.LedgerLogs.UpdateRange(existingSettledLogs);
                 }
 
-                // Entries that appear in both lists are tagged again. Any entry not in the
-                // incoming list keeps the empty narration set above.
-                var existingLogs = receiptDTO.ledgerLogs.ToList();
+                // Entries that appear in both lists are tagged again, through the instance already
+                // tracked above. Any entry not in the incoming list keeps the empty narration set above.
+                var existingLogs = receiptDTO.ledgerLogs.Select(l => existingSettledLogs.FirstOrDefault(e => e.Id == l.Id) ?? l).ToList();
                 if (receiptDTO.ledgerLogs.Any())
                 {
                     foreach (var entry in existingLogs)

@@ -19,13 +19,17 @@ namespace LorvaNo.Infrastructure.Services
             foreach (var item in data)
             {
                 string row = string.Join(",", props.Select(p =>
-                    p.GetValue(item, null)?.ToString() ?? ""));
+                    CsvField(p.GetValue(item, null)?.ToString() ?? "")));
 
                 sb.AppendLine(row);
             }
 
             return Encoding.UTF8.GetBytes(sb.ToString());
         }
+
+        // A value holding a comma, quote or line break is quoted, its quotes doubled.
+        private static string CsvField(string value) =>
+            value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : $"\"{value.Replace("\"", "\"\"")}\"";
 
         public static async Task ShowAlert(string message, IJSRuntime JS)
         {
