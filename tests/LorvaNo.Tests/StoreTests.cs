@@ -2,12 +2,16 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Text.RegularExpressions;
+using Bunit;
 using LorvaNo.Application.Interfaces;
 using LorvaNo.Domain;
 using LorvaNo.Domain.Entities;
 using LorvaNo.Domain.Enums;
 using LorvaNo.Infrastructure.Data;
+using LorvaNo.SharedUI.Pages;
+using LorvaNo.SharedUI.Services;
 using LorvaNo.Web.Services;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Identity;
@@ -203,6 +207,53 @@ public class StoreTests(WebFactory factory) : IClassFixture<WebFactory>
         var refused = await PostAsync<FullCoinPaymentResponse>(client, "/api/checkout/full-coin", new FullCoinPaymentRequest(pricier.Id, "FULL1", 850, "full@shop.example"));
         Assert.False(refused.Succeeded);
         Assert.Equal("Insufficient coin balance. Your balance is 250 coins.", refused.Message);
+    }
+
+    [Fact]
+    public async Task The_checkout_page_shows_the_servers_refusal_and_writes_no_order_of_its_own()
+    {
+        var client = await CustomerAsync("page@shop.example", rightToApplyCoin: true, code: "PAGE1", coins: 500);
+        var product = await ProductAsync(400, 100, 50);
+        var created = await PostAsync<CreateOrderResponse>(client, "/api/checkout/razorpay-order", new { productId = product.Id, amount = 300m });
+        var signature = Sign(created.RazorpayOrderId, "pay_p1");
+        Assert.True((await PostAsync<VerifyPaymentResponse>(client, "/api/checkout/verify",
+            new VerifyPaymentRequest(product.Id, "pay_p1", created.RazorpayOrderId, signature, 300m, "PAGE1", 0m, null, "page@shop.example", null, null))).Succeeded);
+
+        // The page as the web server shows it, for this customer.
+        using var scope = factory.Services.CreateScope();
+        await using var pages = new BunitContext();
+        pages.JSInterop.Mode = JSRuntimeMode.Loose;
+        pages.Services.AddFallbackServiceProvider(scope.ServiceProvider);
+        // What the page takes from its IServiceProvider, which is bUnit's own.
+        pages.Services.AddSingleton(factory.Db(scope.ServiceProvider));
+        pages.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>());
+        pages.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<IPaymentService>());
+        pages.AddAuthorization().SetAuthorized("page@shop.example");
+        pages.Services.AddSingleton(new ApiService(await factory.SignedInClientAsync("page@shop.example", "buyer-pass"), new ApiAuthenticationStateProvider()));
+        var page = pages.Render<Checkout>(p => p.Add(x => x.ProductId, product.Id));
+        page.WaitForAssertion(() => Assert.Contains("Full Coin Discount", page.Markup));
+
+        // The same payment again: the server refuses it as recorded.
+        using (var success = JsonDocument.Parse(JsonSerializer.Serialize(new { razorpay_payment_id = "pay_p1", razorpay_order_id = created.RazorpayOrderId, razorpay_signature = signature })))
+            await page.InvokeAsync(() => page.Instance.PaymentSuccess(success.RootElement));
+        page.WaitForAssertion(() => Assert.Contains("This payment order has already been recorded.", page.Markup));
+
+        // The coin right is withdrawn while the page is open: the server refuses the full-coin payment.
+        await factory.InScopeAsync(async sp =>
+        {
+            var users = sp.GetRequiredService<UserManager<ApplicationUser>>();
+            var user = await users.FindByEmailAsync("page@shop.example");
+            user!.RightToApplyCoin = false;
+            await users.UpdateAsync(user);
+        });
+        page.FindAll("button").First(b => b.TextContent.Contains("Full Coin Discount")).Click();
+        page.WaitForAssertion(() => Assert.Contains("Full coin payment is not available for this account.", page.Markup));
+
+        await factory.InScopeAsync(async sp =>
+        {
+            Assert.Equal(1, await factory.Db(sp).Orders.CountAsync(o => o.ProductId == product.Id));
+            Assert.Equal(500m, (await factory.Db(sp).Career.SingleAsync(c => c.DiscountCode == "PAGE1")).CoinBalance);
+        });
     }
 
     [Fact]

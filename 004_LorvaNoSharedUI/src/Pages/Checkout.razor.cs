@@ -831,7 +831,8 @@ namespace LorvaNo.SharedUI.Pages
                     var authState = await AuthStateProvider.GetAuthenticationStateAsync();
                     var authUser = authState.User;
 
-                    if (dbContext != null && userManager != null && (authUser.Identity?.IsAuthenticated ?? false) && !string.IsNullOrEmpty(authUser.Identity.Name))
+                    // Only when the server gave no answer: a refusal from it stands.
+                    if (res == null && dbContext != null && userManager != null && (authUser.Identity?.IsAuthenticated ?? false) && !string.IsNullOrEmpty(authUser.Identity.Name))
                     {
                         var appUser = await userManager.FindByEmailAsync(authUser.Identity.Name);
                         if (appUser == null)
@@ -1481,8 +1482,9 @@ namespace LorvaNo.SharedUI.Pages
                     var authState = await AuthStateProvider.GetAuthenticationStateAsync();
                     var authUser = authState.User;
 
-                    // The order is written only for a payment whose Razorpay signature checks out.
-                    if (dbContext != null && userManager != null && paymentService != null && paymentService.VerifyPaymentSignature(orderId, paymentId, signature) && (authUser.Identity?.IsAuthenticated ?? false) && !string.IsNullOrEmpty(authUser.Identity.Name))
+                    // The order is written only when the server gave no answer (a refusal from it
+                    // stands), and for a payment whose Razorpay signature checks out.
+                    if (verifyResult == null && dbContext != null && userManager != null && paymentService != null && paymentService.VerifyPaymentSignature(orderId, paymentId, signature) && (authUser.Identity?.IsAuthenticated ?? false) && !string.IsNullOrEmpty(authUser.Identity.Name))
                     {
                         var appUser = await userManager.FindByEmailAsync(authUser.Identity.Name);
                         if (appUser == null)
