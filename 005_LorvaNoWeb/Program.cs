@@ -27,7 +27,7 @@ builder.Services.AddDbContext<ApplicationDbContext>(options =>
 });
 
 // The rules accept the passwords the code itself creates: the seeder's, and the generated
-// employee passwords such as "321@abcd#7".
+// employee passwords such as "4821@qwertyui#57".
 builder.Services.AddIdentity<ApplicationUser, IdentityRole>(options =>
     {
         options.Password.RequireDigit = false;

@@ -84,8 +84,6 @@ public class AccountService(UserManager<ApplicationUser> userManager, SignInMana
         if (user == null) return new AuthResponse(false, "", "User not found.", "");
         var result = await userManager.ChangePasswordAsync(user, currentPassword ?? "", newPassword ?? "");
         if (!result.Succeeded) return new AuthResponse(false, "", string.Join(" ", result.Errors.Select(e => e.Description)), "");
-        user.PWord = newPassword;
-        await userManager.UpdateAsync(user);
         return new AuthResponse(true, "", "Password changed successfully.", await MainRoleAsync(user));
     }
 

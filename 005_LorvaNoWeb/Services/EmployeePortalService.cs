@@ -220,7 +220,6 @@ public class EmployeePortalService(ApplicationDbContext db, UserManager<Applicat
         user.PhoneNumber = request.PhoneNumber?.Trim();
         user.RightToApplyCoin = request.RightToApplyCoin;
         user.RightToGetFullDisc = request.RightToGetFullDisc;
-        if (!string.IsNullOrWhiteSpace(request.PWord)) user.PWord = request.PWord;
 
         IdentityResult result;
         if (isNew)

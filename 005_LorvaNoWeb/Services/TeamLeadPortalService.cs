@@ -208,6 +208,7 @@ public class TeamLeadPortalService(ApplicationDbContext db, AuthenticationStateP
         stored.SelectedAssemblyConstituencyId = career.SelectedAssemblyConstituencyId;
         stored.DiscountCode = career.DiscountCode;
         stored.EmployeeUserName = career.EmployeeUserName;
+        // Kept only until the login is made with it.
         stored.EmployeePassword = career.EmployeePassword;
 
         if (stored.IsActive && !string.IsNullOrWhiteSpace(stored.EmployeeUserName) && !string.IsNullOrWhiteSpace(stored.EmployeePassword))
@@ -216,18 +217,17 @@ public class TeamLeadPortalService(ApplicationDbContext db, AuthenticationStateP
             if (user == null)
             {
                 user = new ApplicationUser { UserName = stored.EmployeeUserName, Email = stored.Email, EmailConfirmed = true,
-                    PhoneNumber = stored.PhoneNo, PWord = stored.EmployeePassword, CustomerName = stored.Name };
+                    PhoneNumber = stored.PhoneNo, CustomerName = stored.Name };
                 if (!(await users.CreateAsync(user, stored.EmployeePassword)).Succeeded) return false;
             }
             else
             {
                 if (await users.IsInRoleAsync(user, "Admin") || await users.IsInRoleAsync(user, "TeamLead")) return false;
-                user.PWord = stored.EmployeePassword;
-                await users.ResetPasswordAsync(user, await users.GeneratePasswordResetTokenAsync(user), stored.EmployeePassword);
-                await users.UpdateAsync(user);
+                if (!(await users.ResetPasswordAsync(user, await users.GeneratePasswordResetTokenAsync(user), stored.EmployeePassword)).Succeeded) return false;
             }
             if (!await users.IsInRoleAsync(user, "Employee")) await users.AddToRoleAsync(user, "Employee");
             stored.ApplicationUserId = user.Id;
+            stored.EmployeePassword = null;
         }
         await db.SaveChangesAsync();
         return true;

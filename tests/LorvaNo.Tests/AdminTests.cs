@@ -62,26 +62,50 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
     public async Task Approving_a_career_makes_an_Employee_login_and_marks_the_constituency_occupied()
     {
         var career = await AddCareerAsync("Meera Nair", constituencyId: 5);
+        string password;
         using (var scope = factory.Services.CreateScope())
         await using (var pages = Pages(scope.ServiceProvider))
         {
             var page = pages.Render<EditCareer>(p => p.Add(x => x.Id, career.Id));
             page.Find("input[type=checkbox]").Change(true);
+            password = page.FindAll("input").Last().GetAttribute("value")!;
+            Assert.NotEqual($"345@meer#{career.Id}", password);
+            // A password Identity refuses: nothing is saved, and the page says why.
+            page.FindAll("input").Last().Change("abc");
+            page.Find("form").Submit();
+            page.WaitForAssertion(() => Assert.Contains("Passwords must be at least 4 characters.", page.Markup));
+            Assert.False((await Fresh(factory, db => db.Career.SingleAsync(c => c.Id == career.Id))).IsActive);
+            page.FindAll("input").Last().Change(password);
             page.Find("form").Submit();
         }
 
         var saved = await Fresh(factory, db => db.Career.SingleAsync(c => c.Id == career.Id));
         Assert.True(saved.IsActive);
         Assert.Equal($"MEER{career.Id}345", saved.DiscountCode);
+        Assert.Null(saved.EmployeePassword);
         Assert.True(await Fresh(factory, db => db.AssemblyConstituencies.Where(a => a.Id == 5).Select(a => a.IsOccupaid).SingleAsync()));
         await factory.InScopeAsync(async sp =>
         {
             var users = sp.GetRequiredService<UserManager<ApplicationUser>>();
             var user = await users.FindByIdAsync(saved.ApplicationUserId!);
             Assert.True(await users.IsInRoleAsync(user!, "Employee"));
+            Assert.Null(user!.PWord);
         });
         // The generated password signs the new employee in.
-        await factory.SignedInClientAsync(saved.EmployeeUserName!, saved.EmployeePassword!);
+        await factory.SignedInClientAsync(saved.EmployeeUserName!, password);
+
+        // Opened again: the saved code is kept, and a refused new password leaves the login as it was.
+        await Fresh(factory, db => db.Career.Where(c => c.Id == career.Id).ExecuteUpdateAsync(c => c.SetProperty(x => x.DiscountCode, "MEERA5")));
+        using (var scope = factory.Services.CreateScope())
+        await using (var pages = Pages(scope.ServiceProvider))
+        {
+            var page = pages.Render<EditCareer>(p => p.Add(x => x.Id, career.Id));
+            Assert.Contains("MEERA5", page.FindAll("input").Select(i => i.GetAttribute("value")));
+            page.FindAll("input").Last().Change("abc");
+            page.Find("form").Submit();
+            page.WaitForAssertion(() => Assert.Contains("Passwords must be at least 4 characters.", page.Markup));
+        }
+        await factory.SignedInClientAsync(saved.EmployeeUserName!, password);
     }
 
     [Fact]
@@ -100,7 +124,9 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
             Click(page, "Promote to TeamLeader");
             page.WaitForAssertion(() => Assert.Contains("promoted to Team Leader successfully", page.Markup));
 
-            userId = (await Fresh(factory, db => db.Career.SingleAsync(c => c.Id == career.Id))).ApplicationUserId!;
+            var promoted = await Fresh(factory, db => db.Career.SingleAsync(c => c.Id == career.Id));
+            userId = promoted.ApplicationUserId!;
+            Assert.Null(promoted.EmployeePassword);
             page.FindAll("tr").First(r => r.TextContent.Contains(career.Email)).QuerySelectorAll("button")
                 .First(b => b.TextContent.Contains("Allocate")).Click();
             page.Find("input[placeholder='🔍 Search constituency...']").Input("Varkala");
@@ -115,6 +141,7 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
         {
             var user = await sp.GetRequiredService<UserManager<ApplicationUser>>().FindByNameAsync("arjun.lead");
             Assert.Equal(userId, user!.Id);
+            Assert.Null(user.PWord);
             Assert.True(await sp.GetRequiredService<UserManager<ApplicationUser>>().IsInRoleAsync(user, "TeamLead"));
         });
         var allotted = await Fresh(factory, db => db.TeamLeaderConstituencies.Where(t => t.TeamLeadUserId == userId)

@@ -11,8 +11,9 @@ using static LorvaNo.Tests.WebFactoryExtensions;
 namespace LorvaNo.Tests;
 
 /// <summary>
-/// ApiAuthenticationStateProvider keeps the app's token in a static field, which the in-process web server
-/// would also read for anonymous requests; this collection runs alone, and a test that signs in signs out at its end.
+/// ApiAuthenticationStateProvider keeps the app's token in the device's preferences (the MAUI host stand-in), which the
+/// in-process web server would also read for anonymous requests; this collection runs alone, and a test that signs in
+/// signs out at its end.
 /// </summary>
 [CollectionDefinition(nameof(AppTests), DisableParallelization = true)]
 public class AppTestsCollection;

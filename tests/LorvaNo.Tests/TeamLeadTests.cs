@@ -125,6 +125,7 @@ public class TeamLeadCareerTests(WebFactory factory) : TeamLeadData(factory)
             var users = sp.GetRequiredService<UserManager<ApplicationUser>>();
             var login = await users.FindByNameAsync(devi.Email);
             Assert.True(await users.IsInRoleAsync(login!, "Employee") && await users.CheckPasswordAsync(login!, "1234@devi#4"));
+            Assert.Null(login!.PWord ?? (await factory.Db(sp).Career.SingleAsync(c => c.Name == "Devi")).EmployeePassword);
         });
         var page = await (await factory.SignedInClientAsync(TeamLeadEmail, TeamLeadPassword)).GetStringAsync($"/teamlead/careers/details/{devi.Id}");
         Assert.Contains("DEVI4", page);

@@ -10,17 +10,16 @@ namespace LorvaNo.SharedUI.Services
 {
     /// <summary>
     /// Auth state comes from two sources. The server session principal, when an HttpContext exists,
-    /// is checked first; otherwise a JWT held in a static field is used, backed by MAUI
+    /// is checked first; otherwise a JWT held by this instance is used, backed by MAUI
     /// Preferences.
     /// </summary>
     public class ApiAuthenticationStateProvider : AuthenticationStateProvider
     {
         private readonly IHttpContextAccessor _httpContextAccessor;
         /// <summary>
-        /// This field is static, so the token is shared by every instance in the process, not
-        /// scoped per user or circuit.
+        /// Held per instance: one per circuit on the server, the app's single one on a phone.
         /// </summary>
-        private static string? _token;
+        private string? _token;
         private const string TokenKey = "lorvano_auth_token";
 
         /// <summary>
@@ -162,7 +161,7 @@ namespace LorvaNo.SharedUI.Services
             catch (Exception) { }
         }
 
-        private static void LoadTokenFromStorage()
+        private void LoadTokenFromStorage()
         {
             // A token already held in memory is never re-read from storage, so storage is read
             // only while the field is blank.
@@ -254,13 +253,13 @@ namespace LorvaNo.SharedUI.Services
             SetPersistentToken(token);
         }
 
-        private static void ClearTokenStorage()
+        private void ClearTokenStorage()
         {
             _token = null;
             RemovePersistentToken();
         }
 
-        private static ClaimsPrincipal CreateClaimsPrincipal(string token)
+        private ClaimsPrincipal CreateClaimsPrincipal(string token)
         {
             var handler = new JwtSecurityTokenHandler();
             var jwt = handler.ReadJwtToken(token);

@@ -8,6 +8,7 @@ using LorvaNo.Domain.Entities;
 using LorvaNo.SharedUI.Layout;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System;
 
@@ -21,6 +22,7 @@ namespace LorvaNo.SharedUI.Pages.Admin
         [Parameter] public int Id { get; set; }
         private Career? _career;
         private bool _isLoading = true;
+        private string? _error;
 
         [Inject] private IRepository<State> StateRepo { get; set; } = default!;
         [Inject] private IRepository<District> DistrictRepo { get; set; } = default!;
@@ -49,7 +51,8 @@ namespace LorvaNo.SharedUI.Pages.Admin
                 _career.SelectedDistrictId = _career.DistrictId;
                 await OnDistrictChanged();
                 _career.SelectedAssemblyConstituencyId = _career.AssemblyConstituencyId;
-                GenerateDiscountCode();
+                // Generated only while no code is stored, so a saved code and username are kept.
+                if (string.IsNullOrWhiteSpace(_career.DiscountCode)) GenerateDiscountCode();
             }
             _isLoading = false;
         }
@@ -69,7 +72,7 @@ namespace LorvaNo.SharedUI.Pages.Admin
             
             // Auto-fill credentials
             _career.EmployeeUserName = _career.Email;
-            _career.EmployeePassword = $"{lastPart}@{firstPart.ToLower()}#{_career.Id}";
+            _career.EmployeePassword = $"{RandomNumberGenerator.GetString("0123456789", 4)}@{RandomNumberGenerator.GetString("abcdefghijklmnopqrstuvwxyz", 8)}#{_career.Id}";
         }
 
         private async Task OnStateChanged()
@@ -119,7 +122,6 @@ namespace LorvaNo.SharedUI.Pages.Admin
                                 Email = _career.Email,
                                 EmailConfirmed = true,
                                 PhoneNumber = _career.PhoneNo,
-                                PWord = _career.EmployeePassword,
                                 CustomerName = _career.Name
                             };
 
@@ -128,6 +130,11 @@ namespace LorvaNo.SharedUI.Pages.Admin
                             {
                                 await _userManager.AddToRoleAsync(user, "Employee");
                                 _career.ApplicationUserId = user.Id;
+                            }
+                            else
+                            {
+                                _error = string.Join(" ", result.Errors.Select(e => e.Description));
+                                return;
                             }
                         }
                         catch (Exception ex)
@@ -147,21 +154,25 @@ namespace LorvaNo.SharedUI.Pages.Admin
 
                         _career.ApplicationUserId = existingUser.Id;
                         
-                        // Keep the stored password in sync
-                        existingUser.PWord = _career.EmployeePassword;
-                        
                         // Force-update the password in Identity
                         string token = await _userManager.GeneratePasswordResetTokenAsync(existingUser);
-                        await _userManager.ResetPasswordAsync(existingUser, token, _career.EmployeePassword);
+                        var reset = await _userManager.ResetPasswordAsync(existingUser, token, _career.EmployeePassword);
+                        if (!reset.Succeeded)
+                        {
+                            _error = string.Join(" ", reset.Errors.Select(e => e.Description));
+                            return;
+                        }
                         
                         await _userManager.UpdateAsync(existingUser);
                     }
+                    // The login keeps the password, as a hash; the career keeps no copy of it.
+                    _career.EmployeePassword = null;
                 }
 
                 await CareerRepo.UpdateAsync(_career);
                 
-                // Mark constituency as occupied
-                if (_career.SelectedAssemblyConstituencyId.HasValue)
+                // Mark constituency as occupied, for an active career
+                if (_career.IsActive && _career.SelectedAssemblyConstituencyId.HasValue)
                 {
                     var constituency = await ConstituencyRepo.GetByIdAsync(_career.SelectedAssemblyConstituencyId.Value);
                     constituency.IsOccupaid = true;
@@ -416,6 +427,14 @@ namespace LorvaNo.SharedUI.Pages.Admin
                 builder.CloseElement();
 
                 builder.CloseElement();
+                builder.CloseElement();
+            }
+
+            if (_error != null)
+            {
+                builder.OpenElement(161, "div");
+                builder.AddAttribute(162, "class", "alert alert-danger");
+                builder.AddContent(163, _error);
                 builder.CloseElement();
             }
 

@@ -823,7 +823,6 @@ namespace LorvaNo.SharedUI.Pages.Admin
             _newDirect.UserName = _newDirect.Email;
             _newDirect.EmailConfirmed = true;
             _newDirect.IsActive = true;
-            _newDirect.PWord = _newDirectPassword;
 
             var result = await UserManager.CreateAsync(_newDirect, _newDirectPassword);
             if (result.Succeeded)
@@ -878,8 +877,7 @@ namespace LorvaNo.SharedUI.Pages.Admin
                 PhoneNumber = career.PhoneNo,
                 CustomerName = career.Name,
                 EmailConfirmed = true,
-                IsActive = true,
-                PWord = _careerPassword
+                IsActive = true
             };
 
             var result = await UserManager.CreateAsync(user, _careerPassword);
@@ -889,7 +887,6 @@ namespace LorvaNo.SharedUI.Pages.Admin
 
                 career.ApplicationUserId = user.Id;
                 career.EmployeeUserName = _careerUsername;
-                career.EmployeePassword = _careerPassword;
                 career.IsActive = true;
                 await CareerRepo.UpdateAsync(career);
 

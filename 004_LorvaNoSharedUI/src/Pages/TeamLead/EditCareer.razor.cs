@@ -33,6 +33,7 @@ public class EditCareer : ComponentBase
     [Inject] private ITeamLeadPortalService PortalService { get; set; } = default!;
 
     private bool _isLoading = true;
+    private bool _saveFailed;
     private Career? _career;
     /// <summary>
     /// The lists start empty rather than null so the option loops can run before any data loads.
@@ -159,6 +160,8 @@ public class EditCareer : ComponentBase
                 async value =>
                 {
                     _career!.SelectedStateId = value;
+                    // A new state's districts and constituencies are chosen again.
+                    (_career.SelectedDistrictId, _career.SelectedAssemblyConstituencyId) = (null, null);
                     // Awaited so the district list is refreshed before the callback completes and
                     // the component re-renders.
                     await OnStateChanged();
@@ -168,6 +171,7 @@ public class EditCareer : ComponentBase
                 async value =>
                 {
                     _career!.SelectedDistrictId = value;
+                    _career.SelectedAssemblyConstituencyId = null;
                     await OnDistrictChanged();
                 },
                 () => _career!.SelectedDistrictId, "Select District", _districts, d => d.Id, d => d.Name);
@@ -224,6 +228,11 @@ public class EditCareer : ComponentBase
 
             builder.CloseElement();
             builder.CloseElement();
+        }
+
+        if (_saveFailed)
+        {
+            builder.AddMarkupContent(58, "<div class=\"alert alert-danger\">The application could not be saved. Check the username and password.</div>");
         }
 
         builder.AddMarkupContent(57, "<button type=\"submit\" class=\"btn btn-primary\" style=\"padding: 1rem 2rem; border-radius: 8px; font-weight: bold; background: rgba(59, 130, 246, 0.2); color: #60a5fa; border: 1px solid rgba(59, 130, 246, 0.4); width: 100%;\">\r\n                Update Status & Save\r\n            </button>");
@@ -329,7 +338,8 @@ public class EditCareer : ComponentBase
         // "RAVI" and the digits "210", so the code is "RAVI57210".
         _career.DiscountCode = $"{companyPart}{_career.Id}{last3}";
         // This also overwrites the username and password. It only runs while the discount code is
-        // blank, so saved credentials are kept once a code exists.
+        // blank, so a saved username is kept once a code exists (the password until the login is
+        // made with it).
         _career.EmployeeUserName = _career.Email;
         // RandomNumberGenerator.GetString draws each character at random from the given set. So
         // the password always has 4 digits, then "@", then 8 lowercase letters, then "#" and the
@@ -370,12 +380,12 @@ public class EditCareer : ComponentBase
     {
         if (_career != null)
         {
-            // The career is saved first. The constituency is flagged only after that save returns,
+            // The career is saved first. The constituency is flagged only after that save succeeds,
             // and nothing is flagged when no constituency is selected.
-            await PortalService.UpdateTeamLeadCareerAsync(_career);
+            if (_saveFailed = !await PortalService.UpdateTeamLeadCareerAsync(_career)) return;
             
-            // Mark constituency as occupaid if a constituency is assigned
-            if (_career.SelectedAssemblyConstituencyId.HasValue)
+            // Mark constituency as occupaid if a constituency is assigned to an active career
+            if (_career.IsActive && _career.SelectedAssemblyConstituencyId.HasValue)
             {
                 var constituency = await ConstituencyRepo.GetByIdAsync(_career.SelectedAssemblyConstituencyId.Value);
                 // An id that no longer resolves is skipped silently, and navigation still happens.
