@@ -26,8 +26,8 @@ public static class TeamLeadEndpoints
                 ? Results.Ok(new FullTeamLeadDashboardDto(d.UserName, d.AllocatedConstituencyCount, d.TotalUserCount, d.TotalOrdersCount, d.MonthlyRevenue))
                 : Results.NotFound());
 
-        api.MapGet("/constituencies", async (TeamLeadPortalService portal) =>
-            (await portal.GetDetailedConstituenciesAsync("all"))!.Constituencies
+        api.MapGet("/constituencies", async (int? districtId, TeamLeadPortalService portal) =>
+            (await portal.GetDetailedConstituenciesAsync("all", districtId: districtId))!.Constituencies
                 .Select(c => new ConstituencyDto(c.Id, c.Name, c.DistrictName, c.StateName, c.IsOccupaid)).ToList());
 
         api.MapGet("/profile", async (TeamLeadPortalService portal) =>

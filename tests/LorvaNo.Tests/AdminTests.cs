@@ -181,6 +181,12 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
         page.WaitForAssertion(() => Assert.Equal(new[] { "TotalSales₹1,000.00", "TotalCollected₹900.00", "Commissions₹100.00",
             "Balance(Net)₹800.00", "OrderCount1" }, Cards()));
         Assert.NotEqual(asha.Id, ravi.Id);
+
+        // Reset shows All States again.
+        page.FindAll("select")[0].Change("32");
+        Assert.Equal("32", page.FindAll("select")[0].GetAttribute("value"));
+        Click(page, "Reset");
+        page.WaitForAssertion(() => Assert.Equal("", page.FindAll("select")[0].GetAttribute("value") ?? ""));
     }
 
     [Fact]
@@ -287,6 +293,23 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
         {
             File.Delete(Path.Combine(factory.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath, upload!.Url.TrimStart('/')));
         }
+
+        // On the web, two products' installers of the same name are both kept.
+        var name = $"same-{Guid.NewGuid():N}.exe";
+        using (var scope = factory.Services.CreateScope())
+        await using (var pages = Pages(scope.ServiceProvider))
+        {
+            pages.Services.AddSingleton(new LorvaNo.SharedUI.Services.ApiService(factory.CreateClient(), new()));
+            foreach (var (id, installer) in new[] { (1, "first"), (2, "second") })
+            {
+                var page = pages.Render<EditProduct>(p => p.Add(x => x.Id, id));
+                page.FindComponents<InputFile>().Last().UploadFiles(InputFileContent.CreateFromText(installer, name));
+            }
+        }
+        var uploads = Path.Combine(factory.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath, "Uploads");
+        var kept = Directory.GetFiles(uploads, name, SearchOption.AllDirectories);
+        Assert.Equal(new[] { "first", "second" }, kept.Select(File.ReadAllText).Order());
+        foreach (var file in kept) Directory.Delete(Path.GetDirectoryName(file)!, true);
     }
 
     [Fact]
@@ -318,6 +341,8 @@ public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
         coreCount!.Count = 9;
         Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync("/api/corecount", coreCount)).StatusCode);
         Assert.Equal(9, (await admin.GetFromJsonAsync<CoreCount>("/api/corecount"))!.Count);
+        // The app's client reports a refused read instead of a zero count.
+        await Assert.ThrowsAsync<HttpRequestException>(() => new LorvaNo.SharedUI.Services.ApiCoreCountRepository(anonymous).GetOrCreateCoreCountAsync());
     }
 
     /// <summary>

@@ -1,9 +1,15 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Security.Claims;
+using Bunit;
 using LorvaNo.Domain;
 using LorvaNo.Domain.Entities;
 using LorvaNo.Domain.Enums;
 using LorvaNo.Infrastructure.Data;
+using LorvaNo.SharedUI.Pages.TeamLead;
+using LorvaNo.SharedUI.Services;
+using LorvaNo.Web.Services;
+using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -93,6 +99,36 @@ public class TeamLeadTests(WebFactory factory) : TeamLeadData(factory)
 
         var sales = await GetAsync<TeamLeadSalesReportDto>("/api/teamlead/sales-report?districtId=7");
         Assert.Equal("Binu", Assert.Single(sales.Rows).EmployeeName);
+        Assert.Equal(9, (await GetAsync<List<ConstituencyDto>>("/api/teamlead/constituencies?districtId=4")).Count);
+    }
+
+    [Fact]
+    public async Task The_edit_page_leaves_an_inactive_application_unplaced_and_a_new_state_clears_the_lower_choices()
+    {
+        // The form's required fields, which the seeded application lacks.
+        await factory.InScopeAsync(sp => factory.Db(sp).Career.Where(c => c.Name == "Devi").ExecuteUpdateAsync(c => c.SetProperty(x => x.Gender, "Female")
+            .SetProperty(x => x.EducationalQualification, "BA").SetProperty(x => x.ProfossionalQualification, "-").SetProperty(x => x.Experience, "-").SetProperty(x => x.Address, "Aroor")));
+        var devi = await factory.InScopeAsync(sp => factory.Db(sp).Career.AsNoTracking().SingleAsync(c => c.Name == "Devi"));
+        var lead = await factory.InScopeAsync(async sp => (await sp.GetRequiredService<UserManager<ApplicationUser>>().FindByEmailAsync(TeamLeadEmail))!.Id);
+        using var scope = factory.Services.CreateScope();
+        await using var pages = new BunitContext();
+        pages.JSInterop.Mode = JSRuntimeMode.Loose;
+        pages.Services.AddFallbackServiceProvider(scope.ServiceProvider);
+        var auth = pages.AddAuthorization();
+        auth.SetAuthorized(TeamLeadEmail);
+        auth.SetClaims(new Claim(ClaimTypes.NameIdentifier, lead));
+        pages.Services.AddSingleton<ITeamLeadPortalService>(sp =>
+            ActivatorUtilities.CreateInstance<TeamLeadPortalService>(scope.ServiceProvider, sp.GetRequiredService<AuthenticationStateProvider>()));
+
+        var page = pages.Render<EditCareer>(p => p.Add(x => x.Id, devi.Id));
+        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.Contains("/teamlead/careers/details/", pages.Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().Uri));
+        Assert.False(await factory.InScopeAsync(sp => factory.Db(sp).AssemblyConstituencies.Where(a => a.Id == 33).Select(a => a.IsOccupaid).SingleAsync()));
+
+        page = pages.Render<EditCareer>(p => p.Add(x => x.Id, devi.Id));
+        page.Find("input[type=checkbox]").Change(true);
+        page.FindAll("select")[0].Change("");
+        Assert.All(page.FindAll("select").Skip(1), s => Assert.Equal("", s.GetAttribute("value") ?? ""));
     }
 
 }

@@ -15,27 +15,23 @@ public class ApiCoreCountRepository : ICoreCountRepository
 
     public async Task<CoreCount> GetOrCreateCoreCountAsync()
     {
-        // Any failure (network error, non-success status or unreadable JSON) returns a count of
-        // zero, so callers cannot tell a failed read from a stored zero.
-        try
-        {
-            var coreCount = await _httpClient.GetFromJsonAsync<CoreCount>("api/corecount");
-            if (coreCount == null)
+        // A failure (network error, non-success status or unreadable JSON) throws, as a failed
+        // save does, so no caller takes a zero it never read for the stored count.
+        var coreCount = await _httpClient.GetFromJsonAsync<CoreCount>("api/corecount");
+        if (coreCount == null)
+         {
+             coreCount = new CoreCount
              {
-                 coreCount = new CoreCount
-                 {
-                     Count = 0
-                 };
-             }
-            return coreCount;
-        }
-        catch { return new CoreCount { Count = 0 }; }
+                 Count = 0
+             };
+         }
+        return coreCount;
     }
 
     public async Task UpdateCoreCountAsync(CoreCount coreCount)
     {
         var response = await _httpClient.PutAsJsonAsync("api/corecount", coreCount);
-        // Unlike reads, a failed save throws HttpRequestException.
+        // A failed save throws HttpRequestException, as a failed read does.
         response.EnsureSuccessStatusCode();
     }
 

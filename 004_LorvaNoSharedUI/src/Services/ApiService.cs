@@ -196,8 +196,8 @@ public class ApiService
 
     public Task<FullTeamLeadDashboardDto?> GetTeamLeadDashboardFullAsync() => GetAsync<FullTeamLeadDashboardDto>("api/teamlead/dashboard");
 
-    public async Task<List<ConstituencyDto>> GetTeamLeadConstituenciesAsync() =>
-        await GetAsync<List<ConstituencyDto>>("api/teamlead/constituencies") ?? new();
+    public async Task<List<ConstituencyDto>> GetTeamLeadConstituenciesAsync(int? districtId = null) =>
+        await GetAsync<List<ConstituencyDto>>("api/teamlead/constituencies" + Query(("districtId", districtId))) ?? new();
 
     public Task<LorvaNo.Domain.TeamLeadProfileDto?> GetTeamLeadProfileAsync() =>
         GetAsync<LorvaNo.Domain.TeamLeadProfileDto>("api/teamlead/profile");

@@ -33,13 +33,13 @@ public class ApiTeamLeadPortalService : ITeamLeadPortalService
     }
 
     /// <summary>
-    /// The district and date arguments are accepted but not sent, so every call returns the same
-    /// list.
+    /// The district is sent; the dates are not, as they change only figures this list leaves at
+    /// zero.
     /// </summary>
     public async Task<List<ConstituencyViewDto>> GetConstituenciesAsync(
         int? districtId = null, DateTime? fromDate = null, DateTime? toDate = null)
     {
-        var constituencies = await _apiService.GetTeamLeadConstituenciesAsync();
+        var constituencies = await _apiService.GetTeamLeadConstituenciesAsync(districtId);
         var result = new List<ConstituencyViewDto>();
         foreach(var c in constituencies)
         {

@@ -257,14 +257,18 @@ using LorvaNo.SharedUI.Services;
 
                 var webRootPath = Environment.WebRootPath;
 
-                var uploadPath = Path.Combine(webRootPath, "Uploads");
+                // Each upload gets a folder of its own, so no other product's file of the same name
+                // is replaced or truncated.
+                var folder = Guid.NewGuid().ToString("N");
+                var uploadPath = Path.Combine(webRootPath, "Uploads", folder);
                 if (!Directory.Exists(uploadPath)) Directory.CreateDirectory(uploadPath);
                 var path = ResolveUploadPath(uploadPath, fileName);
                 if (path == null) return;
                 using (var stream = new FileStream(path, FileMode.Create))
+                using (var upload = file.OpenReadStream(52428800))
                 {
-                    await file.OpenReadStream(52428800).CopyToAsync(stream);
-                    Model.FileUrl = $"/Uploads/{fileName}";
+                    await upload.CopyToAsync(stream);
+                    Model.FileUrl = $"/Uploads/{folder}/{fileName}";
                 }
              }
              finally
@@ -297,14 +301,16 @@ using LorvaNo.SharedUI.Services;
 
                 var webRootPath = Environment.WebRootPath;
 
-                var uploadPath = Path.Combine(webRootPath, "Uploads");
+                var folder = Guid.NewGuid().ToString("N");
+                var uploadPath = Path.Combine(webRootPath, "Uploads", folder);
                 if (!Directory.Exists(uploadPath)) Directory.CreateDirectory(uploadPath);
                 var path = ResolveUploadPath(uploadPath, fileName);
                 if (path == null) return;
                 using (var stream = new FileStream(path, FileMode.Create))
+                using (var upload = file.OpenReadStream(10485760))
                 {
-                    await file.OpenReadStream(10485760).CopyToAsync(stream);
-                    Model.ImageUrl = $"/Uploads/{fileName}";
+                    await upload.CopyToAsync(stream);
+                    Model.ImageUrl = $"/Uploads/{folder}/{fileName}";
                 }
             }
             finally

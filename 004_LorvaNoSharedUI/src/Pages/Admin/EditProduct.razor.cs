@@ -328,20 +328,22 @@ public class EditProduct : ComponentBase
                 }
                 else
                 {
-                    var uploadsFolder = Path.Combine(Environment.WebRootPath, "Uploads");
+                    // Each upload gets a folder of its own, so a file of the same name (another
+                    // product's, or this one's) is never replaced or truncated.
+                    var folder = Guid.NewGuid().ToString("N");
+                    var uploadsFolder = Path.Combine(Environment.WebRootPath, "Uploads", folder);
                     if (!Directory.Exists(uploadsFolder)) Directory.CreateDirectory(uploadsFolder);
                     var filePath = Path.Combine(uploadsFolder, fileName);
-                    // FileMode.Create truncates an existing file, so a later upload with the same
-                    // name replaces the earlier one.
                     using var stream = new FileStream(filePath, FileMode.Create);
 
-                    await file.OpenReadStream(500 * 1024 * 1024).CopyToAsync(stream);
+                    using var upload = file.OpenReadStream(500 * 1024 * 1024);
+                    await upload.CopyToAsync(stream);
 
                     if (Model != null)
                     {
                         // The stored URL is relative to the web root, matching the Uploads folder
                         // created under WebRootPath.
-                        Model.FileUrl = $"/Uploads/{fileName}";
+                        Model.FileUrl = $"/Uploads/{folder}/{fileName}";
                     }
                 }
             }
@@ -383,18 +385,20 @@ public class EditProduct : ComponentBase
                 }
                 else
                 {
-                    var uploadsFolder = Path.Combine(Environment.WebRootPath, "Uploads");
+                    var folder = Guid.NewGuid().ToString("N");
+                    var uploadsFolder = Path.Combine(Environment.WebRootPath, "Uploads", folder);
                     if (!Directory.Exists(uploadsFolder)) Directory.CreateDirectory(uploadsFolder);
                     var filePath = Path.Combine(uploadsFolder, fileName);
                     using var stream = new FileStream(filePath, FileMode.Create);
 
-                    await file.OpenReadStream(10 * 1024 * 1024).CopyToAsync(stream);
+                    using var upload = file.OpenReadStream(10 * 1024 * 1024);
+                    await upload.CopyToAsync(stream);
 
                     if (Model != null)
                     {
                         // The stored path is web-root relative. It is passed through
                         // FormatImageUrl when rendered as an img src.
-                        Model.ImageUrl = $"/Uploads/{fileName}";
+                        Model.ImageUrl = $"/Uploads/{folder}/{fileName}";
                     }
                 }
             }

@@ -787,9 +787,10 @@ public class EmployeeCommission : ComponentBase, IDisposable
             }
             catch (Exception ex)
             {
-                // Release lock on failure
+                // Release lock on failure; a release that fails too is reported, not thrown
                 career.IsPayoutProcessing = false;
-                await CareerRepo.UpdateAsync(career);
+                try { await CareerRepo.UpdateAsync(career); }
+                catch (Exception releaseError) { _errorMessage += $"Lock not released for {career.Name}: {releaseError.Message}\n"; }
                 _errorMessage += $"Failed for {career.Name}: {ex.Message}\n";
                 Interlocked.Increment(ref failCount);
             }

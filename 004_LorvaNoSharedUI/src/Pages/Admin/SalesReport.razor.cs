@@ -136,8 +136,8 @@ public class SalesReport : ComponentBase
         builder.OpenElement(48, "div");
         builder.AddMarkupContent(49, "<label style=\"display: block; margin-bottom: 0.5rem; font-size: 0.875rem; color: #9ca3af;\">State</label>\n                ");
         builder.OpenElement(50, "select");
-        // The state select has no value binding. Its displayed choice comes from the DOM and is
-        // kept in sync through OnStateChanged alone.
+        // The state select shows _selectedStateId, which OnStateChanged sets and Reset clears.
+        builder.AddAttribute(256, "value", BindConverter.FormatValue(_selectedStateId));
         builder.AddAttribute(51, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnStateChanged));
         builder.AddAttribute(52, "class", "form-control");
         builder.AddAttribute(53, "style", FieldStyle);

@@ -24,6 +24,7 @@ public class Customers : ComponentBase
 
     private List<DetailedCustomerDto> _customers = new();
     private bool _isLoading = true;
+    private int _latestLoad;
 
     // Filter state
     private DateTime? _fromDate;
@@ -417,17 +418,24 @@ public class Customers : ComponentBase
 
     /// <summary>
     /// Every filter change goes through here. The server applies all five filters together, so each
-    /// change refetches the whole list rather than filtering _customers locally. _isLoading is set
-    /// before the await, so the loading text replaces the filters and table during each fetch. If
-    /// the service throws, _isLoading is never reset and the page stays in the loading state.
+    /// change refetches the whole list rather than filtering _customers locally. The loading text
+    /// shows only until the first load ends, so the filters keep their focus while a fetch runs,
+    /// and only the latest fetch's list is kept.
     /// </summary>
     private async Task LoadCustomers()
     {
-        _isLoading = true;
-        // Passes empty strings, not null, for "no filter" on status, type and search, because the
-        // setters below always turn a null value into string.Empty.
-        _customers = await PortalService.GetDetailedCustomersAsync(_fromDate, _toDate, _filterStatus, _filterCustomerType, _searchText);
-        _isLoading = false;
+        var load = ++_latestLoad;
+        try
+        {
+            // Passes empty strings, not null, for "no filter" on status, type and search, because the
+            // setters below always turn a null value into string.Empty.
+            var customers = await PortalService.GetDetailedCustomersAsync(_fromDate, _toDate, _filterStatus, _filterCustomerType, _searchText);
+            if (load == _latestLoad) _customers = customers;
+        }
+        finally
+        {
+            _isLoading = false;
+        }
     }
 
     private async Task OnFromDateChanged(ChangeEventArgs e)

@@ -373,9 +373,10 @@ public class Profile : ComponentBase
         {
             _saveMessage = "Bank details updated successfully!";
             _isEditingBankDetails = false;
-            // Reloads before the delay so the updated values and the message appear together when
-            // Blazor re-renders after this await.
+            // Reloads before the delay so the updated values and the message appear together, in
+            // the render asked for here (Blazor renders a handler only at its first await and end).
             await LoadProfileAsync();
+            StateHasChanged();
             // The message stays visible for about three seconds. The handler's task finishes only
             // after this delay, and the re-render that follows removes the message.
             await Task.Delay(3000);

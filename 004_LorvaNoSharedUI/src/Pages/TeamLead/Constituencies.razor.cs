@@ -42,6 +42,7 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
         private List<DistrictOption> _districtOptions = new();
 
         private bool _isLoading = true;
+        private int _latestLoad;
         private string _selectedPreset = "all";
         
         private DateTime? _fromDate;
@@ -547,15 +548,16 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
 
         private async Task LoadData()
         {
-            // _isLoading is set to true before the await, but no StateHasChanged call is made. The
-            // loading text appears only if the framework renders during the await.
-            _isLoading = true;
+            // The loading text shows only until the first load ends, so reloads keep the filters on
+            // screen. Only the latest request's report is shown.
+            var load = ++_latestLoad;
             var report = await PortalService.GetDetailedConstituenciesAsync(
                 _selectedPreset, 
                 _fromDate, 
                 _toDate, 
                 _filterDistrictId, 
                 _searchText);
+            if (load != _latestLoad) return;
                 
             // When the service returns null, the previous counts and rows stay in place instead of
             // being cleared, so a failed reload still shows the last result.

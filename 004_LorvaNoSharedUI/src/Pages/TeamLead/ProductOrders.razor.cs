@@ -27,6 +27,7 @@ public class ProductOrders : ComponentBase
     [Inject] private ITeamLeadPortalService PortalService { get; set; } = null!;
 
     private bool _isLoading = true;
+    private int _latestLoad;
     private List<Product> _products = new();
     private List<ConstituencyOption> _constituencyOptions = new();
     private List<Career> _allCareers = new();
@@ -121,8 +122,8 @@ public class ProductOrders : ComponentBase
         builder.CloseElement();
         builder.CloseElement();
 
-        // While loading, the spinner takes the place of the summary, filters and table; only the
-        // header actions stay.
+        // While the first load runs, the spinner takes the place of the summary, filters and table;
+        // only the header actions stay.
         if (_isLoading)
         {
             builder.AddMarkupContent(27,
@@ -731,7 +732,9 @@ public class ProductOrders : ComponentBase
 
     private async Task LoadReport()
     {
-        _isLoading = true;
+        // Reloads keep the filters on screen (and the search box its focus). Only the latest
+        // request's result is shown.
+        var load = ++_latestLoad;
 
         var res = await PortalService.GetProductOrdersAsync(
             "all",
@@ -742,6 +745,7 @@ public class ProductOrders : ComponentBase
             _selectedProductId,
             _searchText,
             _selectedConstituencyId);
+        if (load != _latestLoad) return;
 
         if (res != null)
         {

@@ -29,6 +29,7 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
         /// finishes.
         /// </summary>
         private bool _isLoading = true;
+        private int _latestLoad;
         private List<Product> _products = new();
         
         private List<DistrictOption> _districtOptions = new();
@@ -105,8 +106,8 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
             RenderHeader(builder);
             builder.CloseRegion();
 
-            // While loading, the summary cards, filters and table are all replaced by the spinner.
-            // Only the header stays rendered.
+            // While the first load runs, the summary cards, filters and table are all replaced by the
+            // spinner. Only the header stays rendered.
             if (_isLoading)
             {
                 builder.AddMarkupContent(8, "<div style=\"padding: 3rem; text-align: center; color: var(--text-muted);\"><div class=\"spinner-border text-primary mb-2\" role=\"status\"></div>\n            <div>Loading sales report data...</div></div>");
@@ -262,8 +263,7 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
             builder.AddAttribute(6, "type", "text");
             builder.AddAttribute(7, "placeholder", "Employee, Phone, Constituency...");
             builder.AddAttribute(8, "value", _searchText);
-            // Every keystroke sends a full report request, and each reload shows the spinner in
-            // place of the filter panel.
+            // Every keystroke sends a full report request; the filter panel stays while it runs.
             builder.AddAttribute(9, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, async (ChangeEventArgs e) =>
             {
                 _searchText = e.Value?.ToString() ?? string.Empty;
@@ -656,9 +656,8 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
 
         private async Task LoadReport()
         {
-            // Setting this before the await lets the spinner render while the service call is
-            // pending.
-            _isLoading = true;
+            // Reloads keep the filter panel on screen. Only the latest request's report is shown.
+            var load = ++_latestLoad;
 
             var report = await PortalService.GetSalesReportAsync(
                 _selectedPreset,
@@ -668,6 +667,7 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
                 _selectedDistrictId,
                 _selectedConstituencyId,
                 _searchText);
+            if (load != _latestLoad) return;
 
             if (report != null)
             {
