@@ -1312,7 +1312,7 @@ namespace LorvaNo.SharedUI.Pages
                     name = "LorvaNo",
                     description = "Purchase of " + Product.Name,
                     order_id = CurrentRazorpayOrderId,
-                    prefill = new { email = EndUserEmail, contact = "9876543210" }
+                    prefill = new { email = EndUserEmail }
                 };
 
                 await JS.InvokeVoidAsync("razorpayInterop.checkout", options, DotNetRef);

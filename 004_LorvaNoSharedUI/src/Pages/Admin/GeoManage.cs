@@ -488,7 +488,7 @@ namespace LorvaNo.SharedUI.Pages.Admin
                 // The browser stream is capped at 10 MB, and OpenReadStream throws above that. The
                 // data is copied into memory because the reader needs a seekable stream, which the
                 // browser stream is not.
-                await _distFile.OpenReadStream(10 * 1024 * 1024).CopyToAsync(ms);
+                using (var upload = _distFile.OpenReadStream(10 * 1024 * 1024)) await upload.CopyToAsync(ms);
                 // The position must be rewound after the copy, or the reader would start at the
                 // end of the stream.
                 ms.Position = 0;
@@ -577,7 +577,7 @@ namespace LorvaNo.SharedUI.Pages.Admin
                 System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 
                 using var ms = new MemoryStream();
-                await _acFile.OpenReadStream(10 * 1024 * 1024).CopyToAsync(ms);
+                using (var upload = _acFile.OpenReadStream(10 * 1024 * 1024)) await upload.CopyToAsync(ms);
                 ms.Position = 0;
                 using var reader = ExcelReaderFactory.CreateReader(ms);
                 var ds = reader.AsDataSet(new ExcelDataSetConfiguration

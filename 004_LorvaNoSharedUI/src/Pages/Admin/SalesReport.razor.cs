@@ -329,8 +329,7 @@ public class SalesReport : ComponentBase
 
                 builder.OpenElement(166, "td");
                 builder.AddAttribute(167, "style", CellStyle);
-                // CreatedAt is converted to local time for display, while the date filter compares
-                // its stored date part.
+                // CreatedAt is converted to local time for display, as the date filter compares it.
                 builder.AddContent(168, order.CreatedAt.ToLocalTime().ToString("dd MMM yyyy"));
                 builder.CloseElement();
                 builder.AddMarkupContent(169, Separator);
@@ -537,10 +536,10 @@ public class SalesReport : ComponentBase
         // ordinal and case-sensitive.
         var query = orders.Where(o => o.Status == OrderStatus.Paid && o.LicenseType != "Demo");
 
-        // Both date bounds are inclusive whole days. Only the date part of CreatedAt is compared,
-        // so an order at 23:59 on the end date is kept.
-        if (_startDate.HasValue) query = query.Where(o => o.CreatedAt.Date >= _startDate.Value.Date);
-        if (_endDate.HasValue) query = query.Where(o => o.CreatedAt.Date <= _endDate.Value.Date);
+        // Both date bounds are inclusive whole days. Only the date part of CreatedAt, in local time
+        // as the table shows it, is compared, so an order at 23:59 on the end date is kept.
+        if (_startDate.HasValue) query = query.Where(o => o.CreatedAt.ToLocalTime().Date >= _startDate.Value.Date);
+        if (_endDate.HasValue) query = query.Where(o => o.CreatedAt.ToLocalTime().Date <= _endDate.Value.Date);
         if (_selectedEmployeeId.HasValue || _selectedStateId.HasValue || _selectedDistrictId.HasValue)
         {
             // Employee, state and district are combined with AND against each career's own StateId

@@ -27,6 +27,7 @@ namespace LorvaNo.SharedUI.Pages.Employee
         private bool _isLoadingSalesmen = true;
         private string _selectedSalesmanId = string.Empty;
         private bool _isLoadingLedger;
+        private int _latestLoad;
         private DateTime? _fromDate;
         private DateTime? _toDate;
         private SmLedgerReportDto? _report;
@@ -333,10 +334,12 @@ namespace LorvaNo.SharedUI.Pages.Employee
         /// Without a selected salesman, the report is cleared and no service call is made.
         /// Otherwise the loading flag is raised before the await, so the render that Blazor runs
         /// when the event handler first yields shows the loading text. The flag is lowered only
-        /// after the report comes back, before the final re-render.
+        /// after the report comes back, before the final re-render. Only the latest call's report
+        /// is kept.
         /// </summary>
         private async Task LoadLedger()
         {
+            var load = ++_latestLoad;
             // This branch sets _isLoadingLedger neither way, so it keeps whatever value it already
             // had.
             if (string.IsNullOrEmpty(_selectedSalesmanId))
@@ -346,7 +349,9 @@ namespace LorvaNo.SharedUI.Pages.Employee
             }
 
             _isLoadingLedger = true;
-            _report = await PortalService.GetSmLedgerReportAsync(_selectedSalesmanId, _fromDate, _toDate);
+            var report = await PortalService.GetSmLedgerReportAsync(_selectedSalesmanId, _fromDate, _toDate);
+            if (load != _latestLoad) return;
+            _report = report;
             _isLoadingLedger = false;
         }
 
