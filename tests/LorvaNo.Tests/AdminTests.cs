@@ -28,15 +28,6 @@ namespace LorvaNo.Tests;
 /// </summary>
 public class AdminTests(WebFactory factory) : IClassFixture<WebFactory>
 {
-    private static BunitContext Pages(IServiceProvider services)
-    {
-        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(20);
-        var context = new BunitContext();
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        context.Services.AddFallbackServiceProvider(services);
-        return context;
-    }
-
     private static void Click<T>(IRenderedComponent<T> page, string text) where T : Microsoft.AspNetCore.Components.IComponent =>
         page.FindAll("button").First(b => b.TextContent.Contains(text)).Click();
 

@@ -221,9 +221,7 @@ public class StoreTests(WebFactory factory) : IClassFixture<WebFactory>
 
         // The page as the web server shows it, for this customer.
         using var scope = factory.Services.CreateScope();
-        await using var pages = new BunitContext();
-        pages.JSInterop.Mode = JSRuntimeMode.Loose;
-        pages.Services.AddFallbackServiceProvider(scope.ServiceProvider);
+        await using var pages = Pages(scope.ServiceProvider);
         // What the page takes from its IServiceProvider, which is bUnit's own.
         pages.Services.AddSingleton(factory.Db(scope.ServiceProvider));
         pages.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>());

@@ -111,9 +111,7 @@ public class TeamLeadTests(WebFactory factory) : TeamLeadData(factory)
         var devi = await factory.InScopeAsync(sp => factory.Db(sp).Career.AsNoTracking().SingleAsync(c => c.Name == "Devi"));
         var lead = await factory.InScopeAsync(async sp => (await sp.GetRequiredService<UserManager<ApplicationUser>>().FindByEmailAsync(TeamLeadEmail))!.Id);
         using var scope = factory.Services.CreateScope();
-        await using var pages = new BunitContext();
-        pages.JSInterop.Mode = JSRuntimeMode.Loose;
-        pages.Services.AddFallbackServiceProvider(scope.ServiceProvider);
+        await using var pages = Pages(scope.ServiceProvider);
         var auth = pages.AddAuthorization();
         auth.SetAuthorized(TeamLeadEmail);
         auth.SetClaims(new Claim(ClaimTypes.NameIdentifier, lead));

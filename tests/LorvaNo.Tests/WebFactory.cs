@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using Bunit;
 using LorvaNo.Infrastructure.Data;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -43,6 +44,18 @@ public static class WebFactoryExtensions
     public const string AdminEmail = "admin@lorvano.example", AdminPassword = "<ADMIN_PASSWORD>";
     public const string EmployeeEmail = "employee@lorvano.example", EmployeePassword = "<EMPLOYEE_PASSWORD>";
     public const string TeamLeadEmail = "teamlead@lorvano.example", TeamLeadPassword = "<TEAMLEAD_PASSWORD>";
+
+    /// <summary>
+    /// bUnit over a scope of the web server's own service registrations.
+    /// </summary>
+    public static BunitContext Pages(IServiceProvider services)
+    {
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(20);
+        var context = new BunitContext();
+        context.JSInterop.Mode = JSRuntimeMode.Loose;
+        context.Services.AddFallbackServiceProvider(services);
+        return context;
+    }
 
     /// <summary>
     /// A browser-like client (cookies, no automatic redirects) signed in through the login form.
