@@ -59,7 +59,7 @@ namespace LorvaNo.Infrastructure.Data
             var employeeUser = await userManager.FindByEmailAsync(employeeEmail);
             if (employeeUser == null)
             {
-                adminUser = new ApplicationUser
+                employeeUser = new ApplicationUser
                 {
                     UserName = employeeEmail,
                     Email = employeeEmail,
@@ -69,10 +69,10 @@ namespace LorvaNo.Infrastructure.Data
                     PhoneNumber = "5550100002",
                 };
 
-                var result = await userManager.CreateAsync(adminUser, "<EMPLOYEE_PASSWORD>");
+                var result = await userManager.CreateAsync(employeeUser, "<EMPLOYEE_PASSWORD>");
                 if (result.Succeeded)
                 {
-                    await userManager.AddToRoleAsync(adminUser, "Employee");
+                    await userManager.AddToRoleAsync(employeeUser, "Employee");
                 }
             }
 
