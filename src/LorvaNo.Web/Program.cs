@@ -118,7 +118,7 @@ app.UseStaticFiles(new StaticFileOptions
     RequestPath = "/lib"
 });
 // On this machine the Razorpay checkout script is the stand-in in stubs/ (Razorpay:CheckoutScriptUrl).
-var checkoutStandIn = Path.Combine(app.Environment.ContentRootPath, "..", "stubs", "razorpay-checkout");
+var checkoutStandIn = Path.Combine(app.Environment.ContentRootPath, "..", "..", "stubs", "razorpay-checkout");
 if (Directory.Exists(checkoutStandIn))
     app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.GetFullPath(checkoutStandIn)), RequestPath = "/razorpay-stub" });
 app.UseAuthentication();
