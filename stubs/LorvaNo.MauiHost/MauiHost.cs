@@ -29,7 +29,7 @@ public static class MauiHost
         // What the app's build links into its wwwroot (LorvaNo.Maui.csproj).
         app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(appFolder, "node_modules/bootstrap/dist")), RequestPath = "/lib/bootstrap/dist" });
         app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(appFolder, "node_modules/bootstrap-icons/font")), RequestPath = "/lib/bootstrap-icons/font" });
-        app.MapGet("/app.css", () => Results.File(Path.GetFullPath(Path.Combine(appFolder, "../src/LorvaNo.Web/wwwroot/app.css")), "text/css"));
+        app.MapGet("/app.css", () => Results.File(Path.GetFullPath(Path.Combine(appFolder, "../LorvaNo.Web/wwwroot/app.css")), "text/css"));
         app.MapGet("/_framework/blazor.webview.js", () => Results.File(Path.Combine(app.Environment.ContentRootPath, "blazor.webview.js"), "text/javascript"));
         app.MapGet("/_webview/root-components", () => webView.RootComponents.Select(root => new { selector = root.Selector }));
         app.MapBlazorHub();
