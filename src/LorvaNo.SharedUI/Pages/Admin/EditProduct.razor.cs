@@ -13,7 +13,6 @@ namespace LorvaNo.SharedUI.Pages.Admin;
 
 [Authorize(Roles = "Admin")]
 [Layout(typeof(AdminLayout))]
-[Authorize(Roles = "Admin")]
 [Route("/admin/products/edit/{Id:int}")]
 public class EditProduct : ComponentBase
 {

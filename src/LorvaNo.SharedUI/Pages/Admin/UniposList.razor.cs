@@ -24,7 +24,6 @@ namespace LorvaNo.SharedUI.Pages.Admin;
 /// </summary>
 [Layout(typeof(LorvaNo.SharedUI.Layout.AdminLayout))]
 [Authorize(Roles = "Admin")] // ✅ IMPORTANT: Protects the URL
-[Authorize(Roles = "Admin")]
 [Route("/admin/unipos")]
 public class UniposList : ComponentBase
 {

@@ -21,7 +21,6 @@ using LorvaNo.SharedUI.Layout;
 using LorvaNo.SharedUI.Components;
 using LorvaNo.SharedUI.Services;
     [Microsoft.AspNetCore.Authorization.AuthorizeAttribute(Roles = "Admin")]
-    [Microsoft.AspNetCore.Authorization.AuthorizeAttribute(Roles = "Admin")]
     [Microsoft.AspNetCore.Components.LayoutAttribute(typeof(global::LorvaNo.SharedUI.Layout.AdminLayout))]
     [Microsoft.AspNetCore.Components.RouteAttribute("/admin/products/add")]
     public class AddProduct : global::Microsoft.AspNetCore.Components.ComponentBase
