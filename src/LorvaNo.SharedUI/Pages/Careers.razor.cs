@@ -295,8 +295,7 @@ namespace LorvaNo.SharedUI.Pages
             // Picking the "Select State" placeholder binds null, and the lists then stay empty.
             if (_career.StateId.HasValue)
             {
-                var result = await DistrictRepo.FindAsync(d => d.StateId == _career.StateId.Value);
-                _districts = result;
+                _districts = await DistrictRepo.FindAsync(d => d.StateId == _career.StateId.Value);
             }
         }
 
@@ -311,8 +310,7 @@ namespace LorvaNo.SharedUI.Pages
 
             if (_career.DistrictId.HasValue)
             {
-                var result = await ConstituencyRepo.FindAsync(c => c.DistrictId == _career.DistrictId.Value);
-                _constituencies = result;
+                _constituencies = await ConstituencyRepo.FindAsync(c => c.DistrictId == _career.DistrictId.Value);
             }
         }
 

@@ -307,7 +307,7 @@ public class Register : ComponentBase
         builder.AddComponentParameter(3, "Value", CustomerTypeInput);
         // The selection is stored in CustomerTypeInput, not on the model, and is copied across
         // only when HandleRegister runs.
-        builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string>(this, (Action<string>)(value => CustomerTypeInput = value)));
+        builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string>(this, value => CustomerTypeInput = value));
         builder.AddComponentParameter(5, "ValueExpression", (Expression<Func<string>>)(() => CustomerTypeInput));
         builder.AddComponentParameter(6, "ChildContent", (RenderFragment)(options => options.AddMarkupContent(0, CustomerTypeOptions)));
         builder.CloseComponent();

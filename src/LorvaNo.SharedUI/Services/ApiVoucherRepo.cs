@@ -61,5 +61,5 @@ public class ApiVoucherRepo : IVoucherRepo
     }
 
     public Task<ReceiptDTO> GetAsync(int id)
-        => Task.FromResult(new ReceiptDTO(new VoucherHdr(), Enumerable.Empty<LedgerLog>(), (string?)null));
+        => Task.FromResult(new ReceiptDTO(new VoucherHdr(), Enumerable.Empty<LedgerLog>(), null));
 }

@@ -139,8 +139,6 @@ namespace LorvaNo.SharedUI.Pages.Admin
                         }
                         catch (Exception ex)
                         {
-                            _ = ex.Message;
-                            if (ex.InnerException != null) _ = ex.InnerException.Message;
                             throw;
                         }
                     }

@@ -541,8 +541,7 @@ public class EmployeeCommission : ComponentBase, IDisposable
         _filteredDistricts = _districts;
 
         // Load full order pool — filter by date runs client-side
-        var allPaidOrders = await OrderRepo.FindAsync(o => o.Status == OrderStatus.Paid);
-        _allPaidOrders = allPaidOrders.ToList();
+        _allPaidOrders = (await OrderRepo.FindAsync(o => o.Status == OrderStatus.Paid)).ToList();
 
         // ToDictionary throws on duplicate ids. A state or district id that is not found leaves
         // the name null, which is shown as "-".

@@ -140,7 +140,7 @@ public class UniposList : ComponentBase
 
         // All records are read once when the component starts. The grid and the export both use
         // this snapshot until the page is loaded again.
-        uniposList = ((await UniposRepo.GetAllAsync()).ToList());
+        uniposList = (await UniposRepo.GetAllAsync()).ToList();
     }
     /// <summary>
     /// A new queryable over the same list is built on every render. Nothing is copied.
