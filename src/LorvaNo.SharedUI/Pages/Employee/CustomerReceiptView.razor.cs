@@ -44,7 +44,7 @@ public class CustomerReceiptView : ComponentBase
     };
 
     private List<CustomerReceiptItemDto> _receipts = new();
-    private List<SalesmanDto> _sexicutive = new();
+    private List<SalesmanDto> _salesmen = new();
 
     private bool _isLoading = true;
     private bool _isBusy = false;
@@ -145,7 +145,7 @@ public class CustomerReceiptView : ComponentBase
         builder.AddAttribute(38, "value");
         builder.AddContent(39, "-- Select Customer --");
         builder.CloseElement();
-        foreach (var customer in _sexicutive)
+        foreach (var customer in _salesmen)
         {
             builder.OpenElement(40, "option");
             builder.AddAttribute(41, "value", customer.Id);
@@ -288,9 +288,9 @@ public class CustomerReceiptView : ComponentBase
         builder.OpenElement(10, "tbody");
         foreach (var receipt in _receipts)
         {
-            // A receipt whose customer is not in _sexicutive, or whose match has no Name, shows
+            // A receipt whose customer is not in _salesmen, or whose match has no Name, shows
             // the raw CustomerId instead.
-            var customerName = _sexicutive.FirstOrDefault(c => c.Id == receipt.CustomerId)?.Name ?? receipt.CustomerId;
+            var customerName = _salesmen.FirstOrDefault(c => c.Id == receipt.CustomerId)?.Name ?? receipt.CustomerId;
 
             builder.OpenElement(11, "tr");
             builder.AddAttribute(12, "style", "border-bottom: 1px solid rgba(255,255,255,0.06); transition: background 0.15s;");
@@ -345,7 +345,7 @@ public class CustomerReceiptView : ComponentBase
         // both lists arrive.
         _isLoading = true;
         _receipts = await PortalService.GetCustomerReceiptsAsync();
-        _sexicutive = await PortalService.GetSalesmenAsync(null);
+        _salesmen = await PortalService.GetSalesmenAsync(null);
         _isLoading = false;
     }
 
