@@ -91,8 +91,8 @@ namespace LorvaNo.SharedUI.Layout
 
         /// <summary>
         /// Sequence numbers are fixed literals, so each element keeps the same identity across
-        /// renders. The branch at 199 uses different numbers for each side so the diff never mixes
-        /// them.
+        /// renders. The IsMaui sign-out branch uses different numbers for each side so the diff never
+        /// mixes them.
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -135,7 +135,7 @@ namespace LorvaNo.SharedUI.Layout
             builder.OpenElement(20, "a");
             builder.AddAttribute(21, "href", "/");
             // This is the desktop copy of the logo link with the same closing behaviour. It is
-            // hidden below lg, where the header logo at 150 takes over.
+            // hidden below lg, where the mobile header's logo takes over.
             builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => NavigateTo("/")));
             builder.AddEventPreventDefaultAttribute(23, "onclick", true);
             builder.AddAttribute(24, "class", "logo text-decoration-none fw-bold fs-4 text-light d-flex align-items-center gap-2");

@@ -473,8 +473,7 @@ public class Customers : ComponentBase
 
     /// <summary>
     /// Bound to oninput, not onchange, so every keystroke starts its own fetch. Overlapping fetches
-    /// can finish out of order, and then the last one to return sets _customers, which may not
-    /// match the current search text.
+    /// can finish out of order; only the latest one sets _customers.
     /// </summary>
     private async Task OnSearchInput(ChangeEventArgs e)
     {

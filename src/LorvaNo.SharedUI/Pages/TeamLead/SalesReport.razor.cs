@@ -592,8 +592,8 @@ namespace LorvaNo.SharedUI.Pages.TeamLead
             else
             {
                 // The list is built from _allConstituencyDetails. When that is empty because the
-                // fallback path at 495 ran, the list ends up empty and LoadReport refills it from
-                // the returned rows.
+                // fallback path in LoadLocationsAsync ran, the list ends up empty and LoadReport
+                // refills it from the returned rows.
                 _constituencyOptions = _allConstituencyDetails
                     .Select(c => new ConstituencyOption(c.Id, c.Name))
                     .DistinctBy(c => c.Id)
